@@ -1,0 +1,33 @@
+using Melvitia.CommService.Common;
+using Melvitia.CommunicationLibrary;
+using Melvitia.CommunicationLibrary.DeviceIdentification;
+using Melvitia.CommunicationLibrary.Protocols;
+using Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol;
+using System;
+
+namespace Melvitia.CommService.Logic.OperationThreads.FlashMonitor
+{
+    public abstract class FlashMonitorOpThread : OpThreadBase
+    {
+        public FlashMonitorOpThread(uint operationId, CmdsTable cmdsTable, DeviceIdent device)
+            : base(operationId, cmdsTable, device)
+        {
+        }
+
+        protected override bool IsAutoStartCommNeeded()
+        {
+            return false;
+        }
+
+        protected override bool StartComm()
+        {
+            throw new InvalidOperationException();
+        }
+
+        protected Command CreateCmd(byte[] sendData, byte[] expectedReceiveDataPrefix,
+            int expectedReceiveDataLength)
+        {
+            return new Command(this.OperationId, this.DeviceIdent, new FlashMonitorProtocolRequest(sendData, expectedReceiveDataPrefix, expectedReceiveDataLength), new FlashMonitorProtocolResponse());
+        }
+    }
+}

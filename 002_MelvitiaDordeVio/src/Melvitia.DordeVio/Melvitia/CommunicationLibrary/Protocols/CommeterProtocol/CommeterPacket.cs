@@ -1,0 +1,9 @@
+namespace Melvitia.CommunicationLibrary.Protocols.CommeterProtocol
+{
+  public abstract class CommeterPacket : Packet
+  {
+    protected CommeterPacket ()
+    {
+    }
+  }
+}

@@ -1,0 +1,9 @@
+namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
+{
+  public abstract class FlashMonitorPacket : Packet
+  {
+    protected FlashMonitorPacket()
+    {
+    }
+  }
+}

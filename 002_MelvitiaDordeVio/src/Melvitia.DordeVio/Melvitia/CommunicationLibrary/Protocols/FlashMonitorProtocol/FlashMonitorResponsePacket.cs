@@ -1,0 +1,10 @@
+namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
+{
+  public class FlashMonitorResponsePacket : FlashMonitorPacket
+  {
+    public override string ToDebugString()
+    {
+      return base.ToDebugString();
+    }
+  }
+}

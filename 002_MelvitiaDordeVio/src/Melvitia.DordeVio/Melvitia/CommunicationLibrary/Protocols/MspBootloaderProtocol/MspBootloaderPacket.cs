@@ -1,0 +1,9 @@
+namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
+{
+  public abstract class MspBootloaderPacket : Packet
+  {
+    protected MspBootloaderPacket ()
+    {
+    }
+  }
+}

@@ -1,0 +1,32 @@
+using System.Text;
+using Melvitia.StringUtils;
+
+namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
+{
+  public class MspBootloaderProtocolRequest : Request
+  {
+    public MspBootloaderProtocolRequest (byte[] sendData, byte[] expectedReceiveDataPrefix, int expectedReceiveDataLength)
+    {
+      Packet = new MspBootloaderRequestPacket {
+        SendData = sendData
+      };
+
+      ExpectedReceiveDataPrefix = expectedReceiveDataPrefix;
+      ExpectedReceiveDataLength = expectedReceiveDataLength;
+    }
+
+    public MspBootloaderRequestPacket Packet { get; private set; }
+
+    public byte [] ExpectedReceiveDataPrefix { get; set; }
+    public int ExpectedReceiveDataLength { get; set; }
+
+    public override string ToDebugString ()
+    {
+      StringBuilder sb = new StringBuilder("Packet:").AppendLine();
+      sb.AppendLine(string.Format("ExpectedReceiveData: {0}",
+        ExpectedReceiveDataPrefix != null ? System.BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL")).ToString();
+      Packet.ToDebugString().AppendWithIndent(sb);
+      return sb.ToString();
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
+{
+  public class MspBootloaderResponsePacket : MspBootloaderPacket
+  {
+    public override string ToDebugString ()
+    {
+      return base.ToDebugString();
+    }
+  }
+}

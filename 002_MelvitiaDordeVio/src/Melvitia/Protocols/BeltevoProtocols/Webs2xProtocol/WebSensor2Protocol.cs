@@ -1,0 +1,12 @@
+using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.ULoggerProtocol;
+
+namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.WebSensor2Protocol
+{
+    public class WebSensor2ProtocolRequest : BeltevoProtocolWithPNRequest
+    {
+        public WebSensor2ProtocolRequest(byte sender, byte commandCode, byte[] subAddress, byte[] data) 
+            : base(sender, commandCode, subAddress, data)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Melvitia.Configuration.Builder.SgxSensor
+{
+    public enum ConfigurationBuilderSgxErrorEnum
+    {
+        globalSectionUnexpectedDecodeError,
+        channelsSectionUnexpectedDecodeError,
+        channelsSectionUnexpectedEncodeError,
+        channelCableCorrectionConvertError
+    }
+}

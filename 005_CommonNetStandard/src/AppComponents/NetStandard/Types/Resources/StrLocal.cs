@@ -1,0 +1,54 @@
+namespace Common.NetStandard.Types.Resources {
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class StrLocal {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal StrLocal() {
+        }
+        
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Common.NetStandard.Types.Resources.StrLocal", typeof(StrLocal).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        internal static string FixTypesDeviceEthNameNA {
+            get {
+                return ResourceManager.GetString("FixTypesDeviceEthNameNA", resourceCulture);
+            }
+        }
+        
+        internal static string FixTypesDeviceNameNA {
+            get {
+                return ResourceManager.GetString("FixTypesDeviceNameNA", resourceCulture);
+            }
+        }
+        
+        internal static string FixTypesFloatAndStateNA {
+            get {
+                return ResourceManager.GetString("FixTypesFloatAndStateNA", resourceCulture);
+            }
+        }
+    }
+}

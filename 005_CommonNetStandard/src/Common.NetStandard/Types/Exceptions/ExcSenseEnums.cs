@@ -1,0 +1,41 @@
+namespace Melvitia.Exceptions
+{
+    public enum ExcSenseEnum
+    {
+        NotAvailable = 0,
+        CommServiceDevCommExc_CannotOpenCommIntf,
+        CommServiceDevCommExc_DevCommFailed,
+        CommServiceDevCommExc_DeviceRespondedError,
+        CommServiceDevCommExc_DetectedDifferentDeviceThenExpected,
+        CommServiceDevCommExc_KeyboardSetupActiveDetected,
+        CommServiceDevCommExc_PCSetupActiveDetected,
+        CommServiceDevCommExc_WebSetupActiveDetected,
+        CommServiceDevCommExc_RecordReadActiveDetected,
+        CommServiceDevCommExc_NConfChangedDuringKeepingMode,
+        CommServiceDevCommExc_UnableToDisableFlagRecordReadActive,
+        CommServiceDevCommExc_UnableToDisableFlagPCSetupActive,
+        CommServiceDevCommExc_DeviceSignalsFullMemButNotFullMemDownloaded,
+        CommServiceDevCommExc_AfterWriteToRtcVerifFailed,
+        CommServiceDevCommExc_FailedToResetDevice,
+        CommServiceDevCommExc_CommOkButUnknownDeviceDetected,
+        CommServiceDevCommExc_SecureCommBadUsernameOrPassword,
+        CommServiceDevCommExc_SecureCommCredentialsNotEntered,
+        CommServiceDevCommExc_SecureCommNotRequestedByDevice,
+        CommServiceOpExc_Unspecified,
+        CommServiceOpExc_OpNotSupportedByDevice,
+        CommServiceOpExc_OpOnSameConnInProgressButDiffDevType,
+        CommServiceOpExc_SameOpInProgress,
+        CommServiceOpExc_SameOpInProgressWithDiffDevButOnlyOneOpPerIntfAllowed,
+        CommServiceOpExc_OpInProgressWithNotAllowedConcurency,
+        CommServiceOpExc_OpNotFndByTicket,
+        CommServiceOpExc_OpQueriedForResultButIsNotInDoneState,
+        CommServiceOpExc_JoinChainOpFailed,
+        CommServiceOpExc_CannotCancelChainAncestorOpAlreadyUndertakenBySuccessorOp,
+        CommService_Exc,
+        ServiceModel_UnhandledExc,
+        ServiceModel_CommExc,
+        ServiceModel_Exc,
+        Exc,
+        Null
+    }
+}
