@@ -44,15 +44,15 @@ namespace Melvitia.CommunicationLibrary {
       this.configuration = configuration;
 
       if (origIntfConnIdent is ConnectionIdentFtdid2xx) {
-        comm = new CommunicationFTDID2xx(configuration.PhysicalLayerTimeouts[PhysicalLayerEnum.FTDI]);
+        comm = new CommunicationFTDID2xx(configuration.PhysicalLayerTimeouts[origIntfConnIdent.PhysicalLayer]);
       } else if (origIntfConnIdent is ConnectionIdentSerialPort) {
-        comm = new CommunicationSerialPort(configuration.PhysicalLayerTimeouts[PhysicalLayerEnum.SerialPort]);
+        comm = new CommunicationSerialPort(configuration.PhysicalLayerTimeouts[origIntfConnIdent.PhysicalLayer]);
       } else if (origIntfConnIdent is ConnectionIdentTCPIP) {
-        comm = new CommunicationTCPIP(configuration.PhysicalLayerTimeouts[PhysicalLayerEnum.TCPIP]);
+        comm = new CommunicationTCPIP(configuration.PhysicalLayerTimeouts[origIntfConnIdent.PhysicalLayer]);
       } else if (origIntfConnIdent is ConnectionIdentUDP) {
-        comm = new CommunicationUDP(configuration.PhysicalLayerTimeouts[PhysicalLayerEnum.UDP]);
+        comm = new CommunicationUDP(configuration.PhysicalLayerTimeouts[origIntfConnIdent.PhysicalLayer]);
       } else if (origIntfConnIdent is ConnectionIdentUsbHid) {
-        comm = new CommunicationUsbHid(configuration.PhysicalLayerTimeouts[PhysicalLayerEnum.USBHID]);
+        comm = new CommunicationUsbHid(configuration.PhysicalLayerTimeouts[origIntfConnIdent.PhysicalLayer]);
       } else {
         throw new NotImplementedException("The parameter of constructor (CommunicationControl) has an unknown connection identification.");
       }
@@ -208,34 +208,34 @@ namespace Melvitia.CommunicationLibrary {
         Protocol tmpProtocol;
         switch (protocolType) {
           case ProtocolTypesEnum.Beltevo_Multilogger:
-            tmpProtocol = new Protocols.BeltevoProtocols.MultiloggerProtocol.MultiloggerProtocol(comm, configuration.GetMultiloggerProtocolConfiguration(PhysicalLayerEnum.None, Protocols.BeltevoProtocols.MultiloggerProtocol.MultiloggerProtocolCmdGroupEnum.Standard));
+            tmpProtocol = new Protocols.BeltevoProtocols.MultiloggerProtocol.MultiloggerProtocol(comm, configuration.GetMultiloggerProtocolConfiguration(origIntfConnIdent.PhysicalLayer, Protocols.BeltevoProtocols.MultiloggerProtocol.MultiloggerProtocolCmdGroupEnum.Standard));
             break;
           case ProtocolTypesEnum.RSLogger:
-            tmpProtocol = new Protocols.RSLoggerProtocol.RSLoggerProtocol(comm, configuration.GetRSLoggerProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.RSLoggerProtocol.RSLoggerProtocol(comm, configuration.GetRSLoggerProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.Commeter:
-            tmpProtocol = new Protocols.CommeterProtocol.CommeterProtocol(comm, configuration.GetCommeterProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.CommeterProtocol.CommeterProtocol(comm, configuration.GetCommeterProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.XPortFlash:
-            tmpProtocol = new Protocols.XportFlashProtocol.XPortFlashProtocol(comm, configuration.GetXPortFlashProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.XportFlashProtocol.XPortFlashProtocol(comm, configuration.GetXPortFlashProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.Beltevo_ULogger:
-            tmpProtocol = new Protocols.BeltevoProtocols.ULoggerProtocol.ULoggerProtocol(comm, configuration.GetULoggerProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.BeltevoProtocols.ULoggerProtocol.ULoggerProtocol(comm, configuration.GetULoggerProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.MspBootloader:
-            tmpProtocol = new Protocols.MspBootloaderProtocol.MspBootloaderProtocol(comm, configuration.GetMspBootloaderProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.MspBootloaderProtocol.MspBootloaderProtocol(comm, configuration.GetMspBootloaderProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.Beltevo_SGXSensor:
-            tmpProtocol = new Protocols.BeltevoProtocols.SgxSensorProtocol.SgxSensorProtocol(comm, configuration.GetSgxSensorProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.BeltevoProtocols.SgxSensorProtocol.SgxSensorProtocol(comm, configuration.GetSgxSensorProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.Beltevo_LoraSensor:
-            tmpProtocol = new Protocols.BeltevoProtocols.LoraSensorProtocol.LoraSensorProtocol(comm, configuration.GetSgxSensorProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.BeltevoProtocols.LoraSensorProtocol.LoraSensorProtocol(comm, configuration.GetLoraSensorProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.FlashMonitor:
-            tmpProtocol = new Protocols.FlashMonitorProtocol.FlashMonitorProtocol(comm, configuration.GetFlashMonitorProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.FlashMonitorProtocol.FlashMonitorProtocol(comm, configuration.GetFlashMonitorProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           case ProtocolTypesEnum.Beltevo_WebSensor2:
-            tmpProtocol = new Protocols.BeltevoProtocols.WebSensor2Protocol.WebSensor2Protocol(comm, configuration.GetWebSensor2ProtocolConfiguration(PhysicalLayerEnum.None));
+            tmpProtocol = new Protocols.BeltevoProtocols.WebSensor2Protocol.WebSensor2Protocol(comm, configuration.GetWebSensor2ProtocolConfiguration(origIntfConnIdent.PhysicalLayer));
             break;
           default:
             throw new NotImplementedException(string.Format("GetProtocol() is not implemented for parameter protocolType value ({0}).", protocolType));

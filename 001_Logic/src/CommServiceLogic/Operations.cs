@@ -760,7 +760,35 @@ namespace Melvitia.CommService.Logic
 				OpType.F_EraseMemSect, OpType.F_ReadMem, OpType.F_WriteMem, OpType.E_ReadReg
 			}},
 			{ DevType.SK99, new HashSet<OpType> { OpType.ReadIO } },
-			{ DevType.ExtHTLModule, new HashSet<OpType> { OpType.IsOpenDevice, OpType.E_ReadReg, OpType.OpenDevice, OpType.R_Write_AND_RF_SCAN, OpType.E_ReadPar } }
+			{ DevType.ExtHTLModule, new HashSet<OpType> { OpType.IsOpenDevice, OpType.E_ReadReg, OpType.OpenDevice, OpType.R_Write_AND_RF_SCAN, OpType.E_ReadPar } },
+			{ DevType.DeviceMultilogger, new HashSet<OpType> { OpType.OpPing, OpType.OpReadConfiguration, OpType.OpReadCurrentMeasuredData, OpType.OpReadDataMemory,
+				OpType.OpKeepEditConfFromPcMode, OpType.OpWriteConfiguration, OpType.OpReadRTC, OpType.OpWriteRTC, OpType.OpClearCounterAndMinMaxValues, OpType.OpDeactAlarms,
+				OpType.OpReadCurrentDevStates, OpType.OpQuickFlashErase, OpType.OpReadMinMaxTimeMarks, OpType.OpMultiloggerSetSupplyRegisters, OpType.OpMultiloggerEnterServiceMode,
+				OpType.OpMultiloggerReset, OpType.OpMultiloggerReadEEPROMDigiSond, OpType.OpMultiloggerWriteEEPROMDigiSond
+			}},
+			{ DevType.DeviceRS485Logger, new HashSet<OpType> { OpType.OpPing, OpType.OpReadConfiguration, OpType.OpWriteConfiguration, OpType.OpReadDataMemory, OpType.OpReadRTC,
+				OpType.OpWriteRTC, OpType.OpEraseDataMemory, OpType.OpReadCurrentDevStates, OpType.OpReadCurrentMeasuredData, OpType.OpClearCounterAndMinMaxValues,
+				OpType.OpRSLoggerSetBaterryExchange, OpType.OpRSLoggerReset
+			}},
+			{ DevType.DeviceCommeter, new HashSet<OpType> { OpType.OpPing, OpType.OpReadRTC, OpType.OpWriteRTC, OpType.OpReadConfiguration, OpType.OpReadDataMemory,
+				OpType.OpEraseDataMemory, OpType.OpWriteConfiguration, OpType.OpReadCurrentDevStates
+			}},
+			{ DevType.DeviceXPort, new HashSet<OpType> { OpType.OpReadConfiguration, OpType.OpWriteConfiguration, OpType.OpXportReset } },
+			{ DevType.DeviceULogger, new HashSet<OpType> { OpType.OpPing, OpType.OpReadCurrentDevStates, OpType.OpReadRTC, OpType.OpReadConfiguration, OpType.OpReadDataMemory,
+				OpType.OpWriteRTC, OpType.OpKeepEditConfFromPcMode, OpType.OpWriteConfiguration, OpType.OpQuickFlashErase, OpType.OpReadCurrentMeasuredData, OpType.OpDeactAlarms,
+				OpType.OpClearCounterAndMinMaxValues, OpType.OpControlDevice, OpType.OpRSLoggerServiceRead, OpType.OpRSLoggerServiceWrite, OpType.OpReadRawData,
+				OpType.OpULoggerEnterServiceMode, OpType.OpULoggerFlashErase, OpType.OpULoggerLogin
+			}},
+			{ DevType.DeviceUnknown, new HashSet<OpType> { OpType.OpAutodetectPing } },
+			{ DevType.DeviceMspBootloader, new HashSet<OpType> { OpType.OpMspBootloaderUpgradeFw } },
+			{ DevType.DeviceSgxSensor, new HashSet<OpType> { OpType.OpPing, OpType.OpReadConfiguration, OpType.OpWriteConfiguration, OpType.OpSgxSensorEnterService,
+				OpType.OpSgxSensorReset, OpType.OpReadRawData, OpType.OpSgxSensorServiceRead, OpType.OpSgxSensorServiceWrite, OpType.OpReadCurrentMeasuredData
+			}},
+			{ DevType.DeviceLoraSensor, new HashSet<OpType> { OpType.OpPing, OpType.OpReadConfiguration, OpType.OpWriteConfiguration, OpType.OpSgxSensorEnterService,
+				OpType.OpSgxSensorReset, OpType.OpReadRawData, OpType.OpSgxSensorServiceRead, OpType.OpSgxSensorServiceWrite, OpType.OpReadCurrentMeasuredData
+			}},
+			{ DevType.DeviceFlashMonitor, new HashSet<OpType> { OpType.OpMspBootloaderUpgradeFw } },
+			{ DevType.DeviceWS2, new HashSet<OpType> { OpType.OpPing, OpType.OpReadCurrentMeasuredData, OpType.OpReadCurrentDevStates, OpType.OpWs2Login, OpType.OpReadConfiguration } }
 		};
 
 		private static readonly Dictionary<DevOpTypeBind, HashSet<OpType>> ConcurrentOpPerDevice = new Dictionary<DevOpTypeBind, HashSet<OpType>>
@@ -905,7 +933,11 @@ namespace Melvitia.CommService.Logic
 
 			{ new DevOpTypeBind(DevType.ExtHTLModule, OpType.E_ReadReg), new HashSet<OpType> { OpType.IsOpenDevice, OpType.OpenDevice, OpType.E_ReadPar } },
 
-			{ new DevOpTypeBind(DevType.ExtHTLModule, OpType.E_ReadPar), new HashSet<OpType> { OpType.IsOpenDevice, OpType.E_ReadReg, OpType.OpenDevice } }
+			{ new DevOpTypeBind(DevType.ExtHTLModule, OpType.E_ReadPar), new HashSet<OpType> { OpType.IsOpenDevice, OpType.E_ReadReg, OpType.OpenDevice } },
+
+			{ new DevOpTypeBind(DevType.DeviceMultilogger, OpType.OpKeepEditConfFromPcMode), new HashSet<OpType> { OpType.OpWriteConfiguration } },
+
+			{ new DevOpTypeBind(DevType.DeviceULogger, OpType.OpKeepEditConfFromPcMode), new HashSet<OpType> { OpType.OpWriteConfiguration } }
 		};
 
 		private static readonly HashSet<Tuple<DevType, OpType>> ConcurentSameOpPerDevice = new HashSet<Tuple<DevType, OpType>>()
@@ -938,6 +970,8 @@ namespace Melvitia.CommService.Logic
 		{
 			{ new Tuple<DevType, OpType>(DevType.IDBoxAndDevice, OpType.CommandListDevice), OpType.C_ReadParext },
 			{ new Tuple<DevType, OpType>(DevType.HTLModule, OpType.CommandListDevice), OpType.C_ReadParext },
+			{ new Tuple<DevType, OpType>(DevType.DeviceMultilogger, OpType.OpWriteConfiguration), OpType.OpKeepEditConfFromPcMode },
+			{ new Tuple<DevType, OpType>(DevType.DeviceULogger, OpType.OpWriteConfiguration), OpType.OpKeepEditConfFromPcMode },
 		};
 
 		/// <summary>

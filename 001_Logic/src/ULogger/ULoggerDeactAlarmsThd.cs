@@ -37,7 +37,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger {
 			}
 
 			var rq0 = CreateCmdForOkResponse(0x19, res0CmdSubAddress,
-				ConvertUtils.Numerics.GetBytesBigEndian(RequestData.Pin));
+				Numerics.GetBytesBigEndian(RequestData.Pin));
 			if (WaitUntilCmdDoneWithSetErrorToOperation(rq0))
 				return;
 

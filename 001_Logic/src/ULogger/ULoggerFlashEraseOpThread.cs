@@ -1,10 +1,8 @@
-using Melvitia.CommService.Common.OperationThreads.BeltevoProtocolDevices;
 using Melvitia.CommService.Common.OperationThreads.ULogger;
 using Melvitia.CommService.Logic.OperationThreads.Common;
 using Melvitia.CommService.Logic.OperationThreads.BeltevoProtocolDevicesCommon;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
-using Melvitia.ServiceUtils.RemConfiguration;
 using System;
 
 namespace Melvitia.CommService.Logic.OperationThreads.ULogger {

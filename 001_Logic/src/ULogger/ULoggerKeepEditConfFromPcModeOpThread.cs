@@ -5,7 +5,6 @@ using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using System;
 using System.Threading;
 using Melvitia.CommService.Logic.OperationThreads.Common;
-using Melvitia.ServiceUtils.RemConfiguration;
 
 namespace Melvitia.CommService.Logic.OperationThreads.ULogger {
 	public class ULoggerKeepEditConfFromPcModeOpThread : ULoggerSetupActKeeperOpThread {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using Melvitia.Exceptions;
-using Melvitia.Exceptions.Operations;
+using Melvitia.Exceptions.Operation;
 using Melvitia.CommService.Common;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.Threading;

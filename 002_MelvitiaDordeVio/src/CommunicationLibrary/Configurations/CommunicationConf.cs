@@ -19,6 +19,17 @@ namespace Melvitia.CommunicationLibrary.Configurations
 		private static readonly Dictionary<PhysicalLayerEnum, PhysicalLayerTimeouts> physicalLayerTimeouts = new Dictionary<PhysicalLayerEnum, PhysicalLayerTimeouts>()
 		{
 			//
+			// USB
+			//
+			{ PhysicalLayerEnum.Usb, new PhysicalLayerTimeouts()
+				{
+					OpenCommMaxAttempts = 2,
+					OpenCommWaitBeforeNextAttempt = 250,
+					WaitBeforeClose = 0,
+					ConnectTimeout = 0,
+				}
+			},
+			//
 			// RS485
 			//
 			{ PhysicalLayerEnum.RS485, new PhysicalLayerTimeouts()

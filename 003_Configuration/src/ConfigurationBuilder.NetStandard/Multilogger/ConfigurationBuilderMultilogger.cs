@@ -757,7 +757,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                 aOutput.DeviceDescription = StringHelper.GetTerminatedString(aInput, 16 + aIndex, 32).TrimEnd(new char[] { '\0' }).TrimEnd();
 
                 byte zone = aInput[aIndex + 48];// TimeZone management
-                aOutput.TimeZone.Enabled = (zone > 127); // 128 == 0x80
+                aOutput.TimeZone.Enabled = (zone <= 127); // 128 == 0x80
                 aOutput.TimeZone.DataValue = zone > 127 ? (byte)0 : zone;
 
                 aOutput.TemperatureUnit = TemperatureUnitEnum.Celsius;
@@ -1533,7 +1533,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                 byte[] crc = new byte[2];
                 Array.Copy(aInput, aIndex + 510, crc, 0, 2);
                 ushort crc16 = BitConverter.ToUInt16(crc.Reverse().ToArray(), 0);
-                ushort crc16Computed = Crc16.CalcCRC16(aInput, aIndex, 510);
+                ushort crc16Computed = Crc16.CalcCRC16(aInput, aIndex + 256, 254);
                 if (crc16 != crc16Computed)
                 {
                     aErrorSummary.AddError(ConfigurationBuilderMultiloggerErrorEnum.ethernetEmailsCRCError);
@@ -1541,7 +1541,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                 crc = new byte[2];
                 Array.Copy(aInput, aIndex + 766, crc, 0, 2);
                 crc16 = BitConverter.ToUInt16(crc.Reverse().ToArray(), 0);
-                crc16Computed = Crc16.CalcCRC16(aInput, aIndex, 766);
+                crc16Computed = Crc16.CalcCRC16(aInput, aIndex + 512, 254);
                 if (crc16 != crc16Computed)
                 {
                     aErrorSummary.AddError(ConfigurationBuilderMultiloggerErrorEnum.ethernetEmailsCRCError);

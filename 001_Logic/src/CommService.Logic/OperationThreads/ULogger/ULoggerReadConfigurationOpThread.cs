@@ -224,8 +224,8 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                 Array.Copy(readCurrentMeasuredDataResponseData.MaxTimes[c], 0, devInfo, 44 + c * 24, 4);
             }
 
-            startPCRecTime.DateTimeToBytes(devInfo, 216);
-            DateTime.Now.DateTimeToBytes(devInfo, 220);
+            DateTimeConverts.DateTimeToBytes(startPCRecTime, devInfo, 216);
+            DateTimeConverts.DateTimeToBytes(DateTime.Now, devInfo, 220);
             Array.Copy(readCurrentDevStatesResponseData.IntTemp, 0, devInfo, 224, 4);
             devInfo[228] = (byte)(readCurrentDevStatesResponseData.PageId >> 8);
             devInfo[229] = (byte)readCurrentDevStatesResponseData.PageId;

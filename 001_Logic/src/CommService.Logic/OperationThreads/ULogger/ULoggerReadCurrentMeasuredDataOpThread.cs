@@ -6,6 +6,7 @@ using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.ULoggerProtocol;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.ULoggerProtocol;
+using Consts = Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.Consts;
 using System;
 
 namespace Melvitia.CommService.Logic.OperationThreads.ULogger

@@ -5,7 +5,6 @@ using Melvitia.CommService.Logic.OperationThreads.Common;
 using Melvitia.CommunicationLibrary;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol;
-using Melvitia.CommunicationLibraryCommon.Protocols.RSLoggerProtocol;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.CommunicationLibrary.Configurations;
 using Melvitia.CommunicationLibrary.DeviceIdentification;

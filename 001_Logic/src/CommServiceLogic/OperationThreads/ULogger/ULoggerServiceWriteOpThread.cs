@@ -44,7 +44,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                 (byte)(address),
             };
 
-            Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.Command cmdExpectedResponseMsgCmdPacket = this.CreateCmdForOkResponse(
+            Command cmdExpectedResponseMsgCmdPacket = this.CreateCmdForOkResponse(
                 (byte)Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.ULoggerProtocol.Consts.CmdCodeEnum.CMD_WRITE,
                 byteAddress,
                 (requestData as ULoggerServiceWriteRequestData).Data);

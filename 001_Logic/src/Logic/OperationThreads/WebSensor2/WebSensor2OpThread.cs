@@ -66,7 +66,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.WebSensor2
         }
         protected Command CreateStartCommCmd()
         {
-            return CreateStartCommCmd(OperationId, DeviceIdent, (byte)ConstsBeltevo.SENDER_PC);
+            return CreateStartCommCmd(OperationId, DeviceIdent, (byte)BeltevoConsts.SENDER_PC);
         }
 
         protected Command CreateTightlyCoupledHandlerOnlyCmd()
@@ -136,7 +136,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.WebSensor2
 
         protected Command CreateCmdForOkResponse(byte commandCode, byte[] subAddress, byte[] data)
         {
-            return CreateCmdForOkResponse(OperationId, DeviceIdent, (byte)ConstsBeltevo.SENDER_PC, commandCode, subAddress, data);
+            return CreateCmdForOkResponse(OperationId, DeviceIdent, (byte)BeltevoConsts.SENDER_PC, commandCode, subAddress, data);
         }
         protected Command CreateCmdForOkResponse(byte commandCode, byte[] subAddress)
         {

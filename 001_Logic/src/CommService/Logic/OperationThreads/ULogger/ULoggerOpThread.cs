@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Melvitia.CommService.Common.OperationThreads.ULogger;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.Exceptions.DevComm;
-using Melvitia.CommService.OperationThreads;
+using Melvitia.CommService.Common;
 using Melvitia.CommService.Logic.OperationThreads.BeltevoProtocolDevicesCommon;
 using Melvitia.CommunicationLibraryCommon.Protocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;

@@ -7,7 +7,6 @@ using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol;
 using Melvitia.CommunicationLibrary.Protocols.CommeterProtocol;
-using Melvitia.CommunicationLibraryCommon.DeviceIdentification;
 using Melvitia.CommunicationLibraryCommon.Protocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using Melvitia.CommService.Logic.OperationThreads.Multilogger;

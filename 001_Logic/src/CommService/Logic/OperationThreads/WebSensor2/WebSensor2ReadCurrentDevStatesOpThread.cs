@@ -1,6 +1,6 @@
 using Melvitia.CommService.Common.OperationThreads.WebSensor2;
 using Melvitia.CommService.Logic.OperationThreads.BeltevoProtocolDevicesCommon;
-using Melvitia.CommService.Logic.Operations;
+using Melvitia.CommService.Logic;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.WebSensor2Protocol;
 using Melvitia.CommunicationLibrary.DeviceIdentification;

@@ -5,7 +5,6 @@ using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.LoraSensorProtocol;
 using Melvitia.CommunicationLibraryCommon.Protocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
-using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.LoraSensorProtocol;
 using Melvitia.Exceptions.DevComm;
 
 namespace Melvitia.CommService.Logic.OperationThreads.LoraSensor

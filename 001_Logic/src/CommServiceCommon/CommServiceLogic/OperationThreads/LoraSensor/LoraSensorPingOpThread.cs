@@ -24,6 +24,15 @@ namespace Melvitia.CommService.Logic.OperationThreads.LoraSensor
       return false;
     }
 
+    protected override void Body()
+    {
+      LoraSensorPingResponseData data;
+      if (Ping(CreateStartCommCmd, WaitUntilCmdDoneWithSetErrorToOperation, out data, true))
+        return;
+
+      SetOpSuccDone(data);
+    }
+
     public static bool Ping(CreateStartCommCmdDelegate createStartCommCmd, 
       WaitUntilCmdDoneWithSetErrorToOperationDelegate waitUntilCmdDoneWithSetErrorToOperation,
       out LoraSensorPingResponseData responseData, bool setOpToDone)

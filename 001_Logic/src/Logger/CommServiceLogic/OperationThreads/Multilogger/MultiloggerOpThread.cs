@@ -1,7 +1,6 @@
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.MultiloggerProtocol;
 using Melvitia.CommService.Common.OperationThreads;
-using Melvitia.Common;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.CommService.Common.OperationThreads.Multilogger;

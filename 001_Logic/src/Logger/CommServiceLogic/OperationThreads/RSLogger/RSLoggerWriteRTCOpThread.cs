@@ -2,6 +2,7 @@ using System;
 using Melvitia.CommService.Common.OperationThreads.RSLogger;
 using Melvitia.CommService.Logic.OperationThreads.Common;
 using Melvitia.Exceptions.DevComm;
+using RSLoggerProtocol = Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol;
 
 namespace Melvitia.CommService.Logic.OperationThreads.RSLogger
 {

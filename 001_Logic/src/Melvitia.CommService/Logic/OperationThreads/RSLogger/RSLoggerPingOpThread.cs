@@ -5,7 +5,6 @@ using Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.StringUtils;
 using Melvitia.Utils.ConvertUtils;
-using Melvitia.TimeUtils;
 using System;
 
 namespace Melvitia.CommService.Logic.OperationThreads.RSLogger
@@ -105,7 +104,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.RSLogger
                 }                
             }
 
-            responseData.SerialNumber = ConvertUtils.Numerics.BcdSnToInt(responseDataLine2, 128);
+            responseData.SerialNumber = Numerics.BcdSnToInt(responseDataLine2, 128);
 
             responseData.DeviceDescription = StringHelper.GetTerminatedString(responseDataLine2, 144, 32, 0xff);
             

@@ -1,16 +1,12 @@
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols;
-using Melvitia.CommunicationLibrary.Protocols.Requests;
-using Melvitia.CommunicationLibrary.Protocols.Responses;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.ULoggerProtocol;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.ULoggerProtocol;
 using Melvitia.CommService.Common;
 using Melvitia.CommService.Common.OperationThreads.ULogger;
 using Melvitia.CommService.Logic.OperationThreads.Common;
-using Melvitia.CommService.Logic.Operations;
+using Melvitia.CommService.Logic;
 using Melvitia.CommService.Logic.OperationThreads.BeltevoProtocolDevicesCommon;
-using Melvitia.CommService.Logic.Threads;
-using Melvitia.Common;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.Utils.ConvertUtils;
 using System;

@@ -5,7 +5,7 @@ using Melvitia.MSXUtils.Commeter;
 using Melvitia.ServiceUtils.EventHandlers;
 using Melvitia.StringUtils;
 using Melvitia.Types;
-using Melvitia.Utils.ConvertUtils;
+using ConvertUtils = Melvitia.Utils.ConvertUtils;
 using DelphiToDotNetUtils;
 using System;
 using System.Collections.Generic;

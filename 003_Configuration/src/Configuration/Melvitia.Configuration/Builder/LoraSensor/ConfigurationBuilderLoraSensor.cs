@@ -2,7 +2,7 @@ using Melvitia.Configuration.Builder.Resources;
 using Melvitia.Configuration.Types.LoraSensor;
 using Melvitia.ServiceUtils.EventHandlers;
 using Melvitia.Types;
-using Melvitia.Utils.ConvertUtils;
+using ConvertUtils = Melvitia.Utils.ConvertUtils;
 using System;
 using System.Linq;
 

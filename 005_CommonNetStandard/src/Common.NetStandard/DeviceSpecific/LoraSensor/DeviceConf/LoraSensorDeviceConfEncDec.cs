@@ -4,7 +4,7 @@ using System.Linq;
 using CalleLia.Consts;
 
 using Melvitia.Types;
-using Melvitia.Utils;
+using ConvertUtils = Melvitia.Utils.ConvertUtils;
 
 namespace Common.NetStandard.DeviceSpecific.LoraSensor.DeviceConf
 {

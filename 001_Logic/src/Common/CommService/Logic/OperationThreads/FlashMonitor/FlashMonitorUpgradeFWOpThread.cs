@@ -5,12 +5,10 @@ using Melvitia.CommService.Common;
 using Melvitia.CommService.Common.OperationThreads.FlashMonitor;
 using Melvitia.CommService.Logic.OperationThreads.Common;
 using Melvitia.CommunicationLibrary.Protocols;
-using Melvitia.CommunicationLibrary.Protocols.FlashMonitorCmdProtocol;
+using Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.StringUtils;
-using Melvitia.Utils.Threading;
-using Melvitia.Utils.StructConvert;
 
 namespace Melvitia.CommService.Logic.OperationThreads.FlashMonitor
 {

@@ -6,7 +6,6 @@ using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.MultiloggerProtocol;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
-using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.DigiSondProtocol;
 
 namespace Melvitia.CommService.Logic.OperationThreads.Multilogger
 {

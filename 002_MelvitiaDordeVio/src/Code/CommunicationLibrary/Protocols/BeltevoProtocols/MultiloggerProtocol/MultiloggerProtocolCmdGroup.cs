@@ -7,7 +7,8 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.MultiloggerPr
         Standard = 0, 
         StandardWriteCO2 = 1, 
         EraseDataMemory = 2, 
-        QuickEraseWholeDataMemory = 3
+        QuickEraseWholeDataMemory = 3,
+        Std = Standard, MemReading = Standard, UNKNOWN = Standard
     }
     
     #endregion

@@ -1,0 +1,9 @@
+namespace CalleLia.Services.DeploymentDetector
+{
+    public interface IDeploymentDetector
+    {
+        DeploymentEnum Deployment { get; }
+        string FrontendAddress { get; }
+        bool IsProduction { get; }
+    }
+}
