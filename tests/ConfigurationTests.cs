@@ -2,15 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common.NetStandard.DeviceSpecific.LoraSensor.DeviceConf;
+using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.MultiloggerProtocol;
 using Melvitia.Configuration.Builder;
 using Melvitia.Configuration.Builder.Commeter;
 using Melvitia.Configuration.Builder.LoraSensor;
 using Melvitia.Configuration.Builder.MSUnit;
+using Melvitia.Configuration.Builder.Multilogger;
 using Melvitia.Configuration.Builder.RSLogger;
 using Melvitia.Configuration.Builder.SgxSensor;
 using Melvitia.Configuration.Builder.ULogger;
 using Melvitia.Configuration.Types.Commeter;
 using Melvitia.Configuration.Types.LoraSensor;
+using Melvitia.Configuration.Types.Multilogger;
 using Melvitia.Configuration.Types.RSLogger;
 using Melvitia.Configuration.Types.Sonds;
 using Melvitia.Configuration.Types.SgxSensor;
@@ -101,6 +104,67 @@ namespace Melvitia.Tests
             Assert.False(new ConfigurationBuilderULogger(null).Decode(image, 0, new ConfigurationULogger(), UL_FW, out err));
             Assert.Equal("globalSectionCRCDecodeError", err.ToString());
             Assert.Throws<Exception>(() => ConfigurationBuilderHelper.DecodeConf(UL_FW, image));
+        }
+
+        private static ConfigurationMultiLogger MultiloggerModel()
+        {
+            ConfigurationMultiLogger conf = new ConfigurationMultiLogger { DeviceDescription = "Warehouse", SwitchedOn = true, ConfNumber = 5 };
+            conf.SerialNumber.Data = Bcd(15001234);
+            conf.TimeZone.Enabled = true;
+            conf.TimeZone.DataValue = 8;
+            ChannelMultilogger ch = new ChannelMultilogger(1, conf) { Input = 1, Measuring = true, Description = "Hall" };
+            ch.Alarms[0].Enabled = true;
+            ch.Alarms[0].Limit = 30;
+            conf.Channels.Add(ch);
+            conf.ServiceInfo = new ServiceInformation(conf);
+            for (int i = 0; i < 7; i++)
+                conf.ServiceInfo.Inputs.Add(new InputServiceInformation(conf) { Value2_A = 80, ADC2_A = 64000 });
+            return conf;
+        }
+
+        [Fact]
+        public void MultiloggerEncodeDecodeBySectionsExAndForRecord()
+        {
+            FirmwareMelvitiaType fw = new FirmwareMelvitiaType(5, 3, 0, 0);
+            byte[] image = new byte[0xE00];
+            ConfigurationBuilderMultilogger builder = new ConfigurationBuilderMultilogger(null);
+            ConfigurationBuilderError err;
+            Assert.True(builder.Encode(MultiloggerModel(), image, 0, EepromSectionsEnum.eepromSectionV_Channels_Set, out err), err.ToString());
+
+            ConfigurationMultiLogger decoded = new ConfigurationMultiLogger();
+            EepromSectionsEnum sections = EepromSectionsEnum.eepromSectionV_Global_Conf | EepromSectionsEnum.eepromSectionV_ChannelSet_1to4 | EepromSectionsEnum.eepromSectionV_Factory_Data;
+            Assert.True(builder.Decode(image, 0, decoded, sections, fw, out err), err.ToString());
+            Assert.Equal(new byte[] { 0x15, 0x00, 0x12, 0x34 }, decoded.SerialNumber.Data);
+            Assert.Equal("Warehouse", decoded.DeviceDescription);
+            Assert.Equal(8, decoded.TimeZone.DataValue);
+            ChannelMultilogger ch = Assert.Single(decoded.Channels);
+            Assert.Equal("Hall", ch.Description);
+            Assert.Equal(30f, ch.Alarms[0].Limit);
+            Assert.All(decoded.ServiceInfo.Inputs, input => Assert.Equal(64000u, input.ADC2_A));
+            Assert.Equal(80f, decoded.ServiceInfo.Inputs[6].Value2_A);
+
+            decoded.DeviceDescription = "Warehouse B";
+            ConfigurationBuilderMultiloggerError exErr = new ConfigurationBuilderMultiloggerError();
+            builder.EncodeEx(decoded, image, 0x100, EepromSectionsEnum.eepromSectionV_Global_Conf, exErr);
+            ConfigurationMultiLogger forRecord = new ConfigurationMultiLogger();
+            ConfigurationBuilderMultiloggerError recErr;
+            Assert.True(builder.DecodeForRecord(image, forRecord, out recErr), recErr.ToString());
+            Assert.Equal("Warehouse B", forRecord.DeviceDescription);
+            Assert.Equal(5, forRecord.ConfNumber);
+            Assert.Equal("Hall", forRecord.Channels[0].Description);
+        }
+
+        [Fact]
+        public void MultiloggerEncodeAtOffsetDecodesAtSameOffset()
+        {
+            byte[] file = new byte[0x40 + 0x200];
+            ConfigurationBuilderMultilogger builder = new ConfigurationBuilderMultilogger(null);
+            ConfigurationBuilderError err;
+            Assert.True(builder.Encode(MultiloggerModel(), file, 0x40, EepromSectionsEnum.eepromSectionV_Global_Conf, out err), err.ToString());
+
+            ConfigurationMultiLogger decoded = new ConfigurationMultiLogger();
+            Assert.True(builder.Decode(file, 0x40, decoded, EepromSectionsEnum.eepromSectionV_Global_Conf, new FirmwareMelvitiaType(5, 3, 0, 0), out err), err.ToString());
+            Assert.Equal("Warehouse", decoded.DeviceDescription);
         }
 
         [Fact]

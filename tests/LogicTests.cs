@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Melvitia.CommService.Common;
-using Melvitia.CommService.Common.OperationThreads.ULogger;
+using Melvitia.CommService.Common.OperationThreads.Multilogger;
 using Melvitia.CommService.Logic;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.Exceptions.Operation;
@@ -118,7 +118,20 @@ namespace Melvitia.Tests
         {
             Assert.Equal(OperationErrorEnum.InvalidOpChainSuccessorRequestData, AddRefused(NewDevice(DevType.DeviceULogger), OpType.OpWriteConfiguration, new OpRequestData()));
             Assert.Equal(OperationErrorEnum.OptChainAncestorMissing, AddRefused(NewDevice(DevType.DeviceMultilogger), OpType.OpWriteConfiguration,
-                new Melvitia.CommService.Common.OperationThreads.Multilogger.MultiloggerWriteConfRequestData { AncestorTicket = uint.MaxValue }));
+                new MultiloggerWriteConfRequestData { AncestorTicket = uint.MaxValue }));
+        }
+
+        [Fact]
+        public void ChainedWriteAfterFailedKeepEditConfIsRefused()
+        {
+            // The write may join the device of its OpKeepEditConfFromPcMode ancestor (which stays in the table), but only after the ancestor succeeded.
+            var dev = NewDevice(DevType.DeviceMultilogger);
+            uint ancestorTicket = Add(dev, OpType.OpKeepEditConfFromPcMode);
+            while (!Operations.Instance.IsOpDone(ancestorTicket, out double _))
+                Thread.Sleep(20);
+            Assert.Equal(OperationErrorEnum.OpChainAncestorFailed, AddRefused(dev, OpType.OpWriteConfiguration,
+                new MultiloggerWriteConfRequestData { AncestorTicket = ancestorTicket }));
+            Operations.Instance.CancelClient(ancestorTicket);
         }
     }
 }

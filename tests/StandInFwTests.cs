@@ -14,8 +14,9 @@ using Xunit;
 namespace Melvitia.Tests
 {
     /// <summary>
-    /// XPort configuration (UDP) and the firmware upgrades through the MSP430 bootloader (USB medium, carried over TCP here)
-    /// and the flash monitor (TCP), each run as the program runs it against the device stand-in.
+    /// XPort configuration (UDP) and the firmware upgrades through the MSP430 bootloader and the flash monitor (TCP), each run
+    /// as the program runs it against the device stand-in. The bootloader's USB HID reports keep the bounds of its commands
+    /// (a data block has no length of its own); here UDP datagrams keep them, with the medium set to Usb.
     /// </summary>
     public class StandInFwTests
     {
@@ -79,7 +80,7 @@ namespace Melvitia.Tests
 
         private static DeviceIdent MspBootloader(StandIn standIn)
         {
-            return new DeviceIdent(DevType.DeviceMspBootloader, new ConnectionIdentTCPIP("127.0.0.1", standIn.Port) { PhysicalLayer = PhysicalLayerEnum.Usb });
+            return new DeviceIdent(DevType.DeviceMspBootloader, new ConnectionIdentUDP("127.0.0.1", standIn.Port) { PhysicalLayer = PhysicalLayerEnum.Usb });
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Melvitia.Configuration.Example
                 + decoded.RecordWriteMethod + " every " + decoded.RecordInterval + " s, pressure offset " + decoded.PressureOffset + ", inputs " + decoded.TemperatureInputsType, ok);
             foreach (ChannelCommeter ch in decoded.Channels)
                 Console.WriteLine("    ch" + ch.Number + " " + ch.InputType + " rec " + ch.Recording + ", alarm " + ch.Alarm.Enabled + " " + ch.Alarm.LimitBottom + ".." + ch.Alarm.LimitUpper + ", K " + ch.ServiceCalibration.ConstK);
-            Program.Check("Decode gives the encoded values", Same(conf, decoded) && decoded.SerialNumber.Data.SequenceEqual(Program.SerialBcd(20251234)));
+            Program.Diff("Decode gives the encoded model", conf, decoded);
 
             byte[] again = (byte[])image.Clone();
             builder.Encode(decoded, ref again);

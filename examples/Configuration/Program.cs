@@ -17,6 +17,7 @@ namespace Melvitia.Configuration.Example
         private static int Main()
         {
             ULoggerExample.Run();
+            MultiloggerExample.Run();
             RSLoggerExample.Run();
             CommeterExample.Run();
             SgxSensorExample.Run();

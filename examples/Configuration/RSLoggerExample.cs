@@ -88,7 +88,7 @@ namespace Melvitia.Configuration.Example
             foreach (ChannelRSLogger ch in decoded.Channels)
                 Console.WriteLine("    ch" + ch.Number + " " + ch.InputType + " \"" + ch.Description + "\" [" + ch.PhysicalUnit + "] rec " + ch.Recording + ", alarm " + ch.Alarm.Enabled + " " + ch.Alarm.LimitBottom + ".." + ch.Alarm.LimitUpper
                     + (ch.UserCalibration.Enabled ? ", user cal " + ch.UserCalibration.PointATarget + "/" + ch.UserCalibration.PointBTarget : "") + (ch.InputType == InputTypeEnum.d1_ON ? ", " + ch.BinarStateOnDescription + "/" + ch.BinarStateOffDescription : ""));
-            Program.Check("Decode gives the encoded values", Same(conf, decoded));
+            Program.Diff("Decode gives the encoded model", conf, decoded);
 
             byte[] again = null;
             builder.Encode(decoded, ref again, times);

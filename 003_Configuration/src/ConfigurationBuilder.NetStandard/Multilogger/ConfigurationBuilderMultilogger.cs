@@ -1372,7 +1372,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                     {
                         localInput.Value1_A = floatValueFromFormatedBlock;
                     }
-                    localInput.ADC1_A = Convert.ToUInt32(aInput[4 + i + aIndex]);
+                    localInput.ADC1_A = BitConverter.ToUInt32(aInput, 4 + i + aIndex);
                     state = Melvitia.Utils.ConvertUtils.Numerics.BytesToFloat(aInput, 8 + i + aIndex,
                             out floatValueFromFormatedBlock,
                             out blankingValue);
@@ -1381,7 +1381,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                         localInput.Value2_A = floatValueFromFormatedBlock;
                     }
 
-                    localInput.ADC2_A = Convert.ToUInt32(aInput[12 + i + aIndex]);
+                    localInput.ADC2_A = BitConverter.ToUInt32(aInput, 12 + i + aIndex);
 
                     if (i < 192)
                     {
@@ -1392,7 +1392,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                         {
                             localInput.Value1_B = floatValueFromFormatedBlock;
                         }
-                        localInput.ADC1_B = Convert.ToUInt32(aInput[20 + i + aIndex]);
+                        localInput.ADC1_B = BitConverter.ToUInt32(aInput, 20 + i + aIndex);
                         state = Melvitia.Utils.ConvertUtils.Numerics.BytesToFloat(aInput, 24 + i + aIndex,
                                 out floatValueFromFormatedBlock,
                                 out blankingValue);
@@ -1400,14 +1400,12 @@ namespace Melvitia.Configuration.Builder.Multilogger
                         {
                             localInput.Value2_B = floatValueFromFormatedBlock;
                         }
-                        localInput.ADC2_B = Convert.ToUInt32(aInput[28 + i + aIndex]);
+                        localInput.ADC2_B = BitConverter.ToUInt32(aInput, 28 + i + aIndex);
                         i += 32;
                     }
                     else
                     {
-                        localInput.Value2_A = 0.0f;
                         localInput.Value2_B = 0.0f;
-                        localInput.ADC2_A = 0;
                         localInput.ADC2_B = 0;
                         i += 16;
                     }
@@ -1720,7 +1718,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                         {
                             throw new IndexOutOfRangeException(String.Format(Melvitia.Configuration.Builder.Resources.StrLocal.ExcMessage4, sectionE.ToString()));
                         }
-                        EncodeEx(aInput, aOutput, addressInfo.Index, sectionE, aErrorSummary);
+                        EncodeEx(aInput, aOutput, aIndex + addressInfo.Index, sectionE, aErrorSummary);
                     }
                 }
             }
@@ -1911,7 +1909,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
             this.DecodeGlobal(aInput, setupInfo.Index, localOutput, aErrorSummary);
             var chan14SettingInfo = EepromSectionPagesHelper.GetSectionAddressInfo(EepromSectionsEnum.eepromSectionV_ChannelSet_1to4);
             this.DecodeChannels(aInput, chan14SettingInfo.Index, localOutput, true, aErrorSummary);
-            return aErrorSummary.IsError;
+            return !aErrorSummary.IsError;
         }
 
         #endregion Decoding API methods

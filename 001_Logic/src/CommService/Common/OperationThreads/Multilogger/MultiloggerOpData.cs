@@ -68,7 +68,7 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
 
     /// <summary>
     /// Answer to CMD_DAT (213 bytes), kept as read; MultiloggerReadConfigurationOpThread.ReadDeviceInfo picks
-    /// 0: state, 2: pgm, 3: ee, 4: prog serial number, 6-13, 14 + i * 12 (12 bytes of channel i, 16 channels), 206-211.
+    /// 0, 2: pgm, 3: ee, 4: prog serial number, 6-13, 14 + i * 12 (12 bytes of channel i, 16 channels), 206-211.
     /// </summary>
     public class MultiloggerReadCurrentMeasuredDataResponseData : OpResponseData
     {

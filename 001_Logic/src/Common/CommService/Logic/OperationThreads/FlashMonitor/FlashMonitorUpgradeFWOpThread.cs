@@ -87,7 +87,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.FlashMonitor
 			SetOpProgressRatio(0.2);
 
 			// Unlock access to FlashMonitor program area
-			cmd = CreateCmd(Encoding.ASCII.GetBytes("U"), Encoding.ASCII.GetBytes("U@?"), 1);
+			cmd = CreateCmd(Encoding.ASCII.GetBytes("U"), Encoding.ASCII.GetBytes("U@?"), 3);
 			WaitUntilCmdDone(cmd);
 			if (!cmd.SuccDone)
 			{
@@ -106,7 +106,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.FlashMonitor
 			SetOpProgressRatio(0.8);
 
 			// Send "q" to end FlashMonitor session
-			cmd = CreateCmd(Encoding.ASCII.GetBytes("q"), Encoding.ASCII.GetBytes("q\r\n?"), 1);
+			cmd = CreateCmd(Encoding.ASCII.GetBytes("q"), Encoding.ASCII.GetBytes("q\r\n?"), 4);
 			WaitUntilCmdDone(cmd);
 			if (!cmd.SuccDone)
 			{
