@@ -113,7 +113,7 @@ namespace Melvitia.Tests
         {
             StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMspBootloader);
             var device = (MspBootloaderDevice)standIn.Device;
-            for (int a = 0x8000; a < 0x8200; a++)
+            for (int a = 0x8000; a < 0x8400; a++)
                 device.Memory[a] = 0x00;
             Array.Copy(resetVectors, 0, device.Memory, MspBootloaderDevice.VECTORS, 32);
             return standIn;
@@ -144,6 +144,23 @@ namespace Melvitia.Tests
                 var (_, exception) = JobRunner.Run(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, MspRequest(new byte[32]), 60000);
                 Assert.Equal(DevCommErrorEnum.UnexpectedResponse, Assert.IsType<DevCommException>(exception).Error);
                 Assert.Equal(0, ((MspBootloaderDevice)standIn.Device).Resets);
+            }
+        }
+
+        [Fact]
+        public void MspBootloaderUpgradeFailsItsCrcCheckWhenBlankImageBytesMeetUnerasedFlash()
+        {
+            byte[] vectors = Enumerable.Range(0x20, 32).Select(i => (byte)i).ToArray();
+            using (StandIn standIn = StartMspWithOldFirmware(vectors))
+            {
+                MspBootloaderUpgradeFWRequestData request = MspRequest(vectors);
+                for (int a = 0x8200; a < 0x8210; a++)
+                {
+                    request.Fw[a] = 0xFF;
+                    request.FwMask[a] = true;
+                }
+                var (_, exception) = JobRunner.Run(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000);
+                Assert.Equal(DevCommErrorEnum.FileAndDevMemMismatch, Assert.IsType<DevCommException>(exception).Error);
             }
         }
 

@@ -5,6 +5,7 @@ using Melvitia.Configuration.Builder.Commeter;
 using Melvitia.Configuration.Types.Commeter;
 using Melvitia.MSXUtils.Commeter;
 using Melvitia.MSXUtils.RSLogger;
+using Melvitia.Types;
 
 namespace Melvitia.Configuration.Example
 {
@@ -15,7 +16,8 @@ namespace Melvitia.Configuration.Example
         {
             Console.WriteLine("== Commeter (256-byte configuration block through CommeterDLibrary)");
 
-            // The factory part of a block as CommeterReadConfOpThread reads it from the device: serial number, record type, firmware.
+            // The factory part of a block as CommeterReadConfOpThread reads it from the device: serial number, record type, firmware
+            // (and no production date); the model says the same.
             byte[] image = new byte[256];
             Program.SerialBcd(20251234).CopyTo(image, 0xF0);
             image[0xF4] = 0x1F;
@@ -23,7 +25,10 @@ namespace Melvitia.Configuration.Example
 
             ConfigurationCommeter conf = new ConfigurationCommeter
             {
+                Firmware = new FirmwareMelvitiaType(3, 0, 0, 0),
+                ProductionDate = DateTime.FromOADate(0),
                 Kind = 1792 + 2,
+                DevKind = 2,
                 DeviceDescription = "Lab 12",
                 Recording = true,
                 RecordMode = RecordTypeCommeterEnum.Continual,
@@ -32,8 +37,12 @@ namespace Melvitia.Configuration.Example
                 PressureOffset = -1.5,
                 TemperatureInputsType = CommeterTemperatureProbeTypeEnum.External,
             };
+            conf.SerialNumber.Data = Program.SerialBcd(20251234);
             conf.Security.Enabled = true;
             conf.Security.PasswordHash[0] = 0x5A;
+            ConfigurationTimeProperties times = new ConfigurationTimeProperties { DeviceTime = new DateTime(2026, 1, 20, 10, 0, 0) };
+            times.SystemRelatedTime = times.DeviceTime.AddSeconds(2);
+            conf.SetTime(times.DeviceTime, times.SystemRelatedTime);
             for (byte n = 1; n <= 2; n++)
             {
                 ChannelCommeter ch = new ChannelCommeter(conf) { Number = n, InputType = n == 1 ? InputTypeEnum.Temperature : InputTypeEnum.DewPoint, Recording = true };
@@ -52,7 +61,7 @@ namespace Melvitia.Configuration.Example
             Program.Check("Encode into the device block -> " + image.Length + " bytes " + builder.ErrorSummary, ok);
 
             ConfigurationCommeter decoded = new ConfigurationCommeter();
-            ok = builder.Decode(image, decoded, new ConfigurationTimeProperties());
+            ok = builder.Decode(image, decoded, times);
             Program.Check("Decode: SN " + Program.Hex(decoded.SerialNumber.Data, 0, 4) + ", fw " + decoded.Firmware + ", kind " + decoded.Kind + ", \"" + decoded.DeviceDescription + "\", " + decoded.RecordMode + " "
                 + decoded.RecordWriteMethod + " every " + decoded.RecordInterval + " s, pressure offset " + decoded.PressureOffset + ", inputs " + decoded.TemperatureInputsType, ok);
             foreach (ChannelCommeter ch in decoded.Channels)
@@ -67,28 +76,12 @@ namespace Melvitia.Configuration.Example
             entries.RecInfoBlock.Data = new byte[] { (byte)'R', (byte)'I', 3, 0, 0, 0, 0, 0 };
             entries.DevConfBlock.Data = image;
             ConfigurationCommeter fromMsx = new ConfigurationCommeter();
-            ok = builder.Decode(entries, fromMsx);
-            Program.Check("Decode(MSX entries): same configuration " + Same(conf, fromMsx), ok && Same(conf, fromMsx));
+            ok = builder.Decode(entries, fromMsx, times.DeviceTime, times.SystemRelatedTime);
+            Program.Check("Decode(MSX entries): device time " + fromMsx.DeviceTime.ToString("yyyy-MM-dd HH:mm:ss") + " " + builder.ErrorSummary, ok);
+            Program.Diff("Decode(MSX entries) gives the encoded model", conf, fromMsx);
 
             ok = builder.Decode(new MSXEntriesRSLogger(), new ConfigurationCommeter());
             Program.Check("Decode(RS-logger MSX entries) -> " + builder.ErrorSummary, !ok && builder.ErrorSummary.IsError);
-        }
-
-        private static bool Same(ConfigurationCommeter a, ConfigurationCommeter b)
-        {
-            if (a.Kind != b.Kind || a.DeviceDescription != b.DeviceDescription || a.Recording != b.Recording || a.RecordMode != b.RecordMode || a.RecordInterval != b.RecordInterval
-                || a.RecordWriteMethod != b.RecordWriteMethod || a.PressureOffset != b.PressureOffset || a.TemperatureInputsType != b.TemperatureInputsType
-                || a.Security.Enabled != b.Security.Enabled || !a.Security.PasswordHash.SequenceEqual(b.Security.PasswordHash) || a.Channels.Count != b.Channels.Count)
-                return false;
-            for (int i = 0; i < a.Channels.Count; i++)
-            {
-                ChannelCommeter x = a.Channels[i], y = b.Channels[i];
-                if (x.Number != y.Number || x.InputType != y.InputType || x.Recording != y.Recording || x.Alarm.Enabled != y.Alarm.Enabled || x.Alarm.LimitUpper != y.Alarm.LimitUpper
-                    || x.Alarm.LimitBottom != y.Alarm.LimitBottom || x.ServiceCalibration.ConstK != y.ServiceCalibration.ConstK || x.ServiceCalibration.ConstQ != y.ServiceCalibration.ConstQ
-                    || x.ServiceCalibration.ADCForUpperPoint != y.ServiceCalibration.ADCForUpperPoint)
-                    return false;
-            }
-            return true;
         }
     }
 }

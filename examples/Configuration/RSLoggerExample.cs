@@ -19,6 +19,7 @@ namespace Melvitia.Configuration.Example
             {
                 Firmware = new FirmwareMelvitiaType(BitConverter.GetBytes(fw)),
                 Kind = (int)RSLoggers.rsSGX,
+                DevKind = (int)RSLoggers.rsSGX,
                 DeviceDescription = "Cold store 3",
                 ProductionDate = new DateTime(2024, 3, 15),
                 SwitchedOn = true,
@@ -57,10 +58,10 @@ namespace Melvitia.Configuration.Example
             t.UserCalibration.PointBSource = 100;
             t.UserCalibration.PointATarget = 0.5f;
             t.UserCalibration.PointBTarget = 99.5f;
-            t.UserCalibration_K = 0.99;
+            t.UserCalibration_K = 0.75;
             t.CableLenCorrectionValueQ = 0.5;
-            t.ServiceCalibration.ConstK = 1.5;
-            t.ServiceCalibration.ConstQ = -0.25;
+            t.ServiceCalibration.ConstK = t.Calibration_K = 1.5;
+            t.ServiceCalibration.ConstQ = t.Calibration_Q = -0.25;
             t.ServiceCalibration.PointBottom = -40;
             t.ServiceCalibration.PointUpper = 125;
             t.ServiceCalibration.ADCForBottomPoint = 1200;
@@ -73,7 +74,9 @@ namespace Melvitia.Configuration.Example
             conf.Channels.Add(new ChannelRSLogger(conf) { Number = 6, Description = "Dew", InputType = InputTypeEnum.dewpoint, Decimals = 1, PhysicalUnit = "C", Recording = true });
 
             ConfigurationBuilderRSLogger builder = new ConfigurationBuilderRSLogger();
-            RSLoggerConfigurationTimeProperties times = new RSLoggerConfigurationTimeProperties();
+            RSLoggerConfigurationTimeProperties times = new RSLoggerConfigurationTimeProperties { DeviceTime = new DateTime(2026, 1, 20, 10, 0, 0) };
+            times.SystemRelatedTime = times.DeviceTime.AddSeconds(3);
+            conf.SetTime(times.DeviceTime, times.SystemRelatedTime);
             byte[] image = null;
             bool ok = builder.Encode(conf, ref image, times);
             Program.Check("Encode -> " + (image == null ? 0 : image.Length) + " bytes " + builder.ErrorSummary, ok);
@@ -99,45 +102,19 @@ namespace Melvitia.Configuration.Example
             BitConverter.GetBytes(fw).CopyTo(entries.RecInfoBlock.Data, 2);
             entries.DevConfBlock.Data = image;
             entries.DevInfoBlock.Data = new byte[32];
-            DateTime deviceTime = new DateTime(2026, 1, 20, 10, 0, 0);
-            BitConverter.GetBytes(deviceTime.ToBinary()).CopyTo(entries.DevInfoBlock.Data, 0);
-            BitConverter.GetBytes(deviceTime.AddSeconds(3).ToBinary()).CopyTo(entries.DevInfoBlock.Data, 8);
+            BitConverter.GetBytes(times.DeviceTime.ToBinary()).CopyTo(entries.DevInfoBlock.Data, 0);
+            BitConverter.GetBytes(times.SystemRelatedTime.ToBinary()).CopyTo(entries.DevInfoBlock.Data, 8);
             entries.DevInfoBlock.Data[16] = times.AutoStartMinute;
             entries.DevInfoBlock.Data[17] = times.AutoStartHour;
             entries.DevInfoBlock.Data[18] = times.AutoStartDay;
             ConfigurationRSLogger fromMsx = new ConfigurationRSLogger();
             ok = builder.Decode(entries, fromMsx);
-            Program.Check("Decode(MSX entries): device time " + fromMsx.DeviceTime.ToString("yyyy-MM-dd HH:mm:ss") + ", same configuration " + Same(conf, fromMsx), ok && Same(conf, fromMsx));
+            Program.Check("Decode(MSX entries): device time " + fromMsx.DeviceTime.ToString("yyyy-MM-dd HH:mm:ss") + " " + builder.ErrorSummary, ok);
+            Program.Diff("Decode(MSX entries) gives the encoded model", conf, fromMsx);
 
             entries.RecInfoBlock.Data = new byte[2];
             ok = builder.Decode(entries, new ConfigurationRSLogger());
             Program.Check("Decode(MSX entries) with a bad record information block -> " + builder.ErrorSummary, !ok && builder.ErrorSummary.IsError);
-        }
-
-        private static bool Same(ConfigurationRSLogger a, ConfigurationRSLogger b)
-        {
-            if (!a.SerialNumber.Data.SequenceEqual(b.SerialNumber.Data) || a.Kind != b.Kind || a.DeviceDescription != b.DeviceDescription || a.ProductionDate != b.ProductionDate
-                || a.SwitchedOn != b.SwitchedOn || a.SwitchOnByMagnet != b.SwitchOnByMagnet || a.LowPowerConsumption != b.LowPowerConsumption || a.AutoStart != b.AutoStart
-                || a.AutoStartTime != b.AutoStartTime || a.BatteryDateOfReplace != b.BatteryDateOfReplace || a.BatteryCapacityNominal != b.BatteryCapacityNominal
-                || a.BatteryCapacityActual != b.BatteryCapacityActual || a.BatteryCapacityActualPercent != b.BatteryCapacityActualPercent
-                || a.BatteryCalibrationConstant != b.BatteryCalibrationConstant || a.BatteryCyclesCount != b.BatteryCyclesCount || a.RecordMode != b.RecordMode
-                || a.RecordInterval != b.RecordInterval || a.RecordWriteMethod != b.RecordWriteMethod || a.ExternalSignalPolarity != b.ExternalSignalPolarity
-                || a.DisplayIsSwitchedOn != b.DisplayIsSwitchedOn || a.ShowMinMax != b.ShowMinMax || a.ShowDewPoint != b.ShowDewPoint || a.ADCLinearization != b.ADCLinearization
-                || !a.ADCLinearizationCorrection.SequenceEqual(b.ADCLinearizationCorrection) || a.Security.Enabled != b.Security.Enabled
-                || !a.Security.PasswordHash.SequenceEqual(b.Security.PasswordHash) || a.Channels.Count != b.Channels.Count)
-                return false;
-            for (int i = 0; i < a.Channels.Count; i++)
-            {
-                ChannelRSLogger x = a.Channels[i], y = b.Channels[i];
-                if (x.Number != y.Number || x.Description != y.Description || x.InputType != y.InputType || x.Decimals != y.Decimals || x.PhysicalUnit != y.PhysicalUnit
-                    || x.Recording != y.Recording || x.ExternalProbe != y.ExternalProbe || x.CanSwitchedOff != y.CanSwitchedOff || x.BinarStateOnDescription != y.BinarStateOnDescription
-                    || x.BinarStateOffDescription != y.BinarStateOffDescription || x.Alarm.Enabled != y.Alarm.Enabled || x.Alarm.LimitUpper != y.Alarm.LimitUpper
-                    || x.Alarm.LimitBottom != y.Alarm.LimitBottom || x.UserCalibration.Enabled != y.UserCalibration.Enabled || x.UserCalibration.PointBTarget != y.UserCalibration.PointBTarget
-                    || x.CableLenCorrectionValueQ != y.CableLenCorrectionValueQ || x.ServiceCalibration.ConstK != y.ServiceCalibration.ConstK
-                    || x.ServiceCalibration.ADCReferenceForUpperPoint != y.ServiceCalibration.ADCReferenceForUpperPoint)
-                    return false;
-            }
-            return true;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
+using Melvitia.Utils.ConvertUtils;
 
 namespace DeviceStandIn
 {
@@ -38,6 +39,16 @@ namespace DeviceStandIn
     }
 
     /// <summary>
+    /// SetupAct register (WhatSetupActSays of the ping).
+    /// </summary>
+    public SetupActEnum SetupAct { get; set; }
+
+    /// <summary>
+    /// Commands answered with an error code (command code -> error code) instead of being handled.
+    /// </summary>
+    public Dictionary<byte, byte> ErrorAnswers { get; } = new Dictionary<byte, byte>();
+
+    /// <summary>
     /// Answers one request: its data, or null for no answer; throws DeviceError for an error answer.
     /// </summary>
     protected abstract byte[] Handle(byte sender, byte secondByte, byte command, byte[] subAddress, byte[] data);
@@ -66,6 +77,8 @@ namespace DeviceStandIn
         byte[] answer;
         try
         {
+          if (ErrorAnswers.TryGetValue(command, out byte code))
+            throw new DeviceError(code);
           answer = Handle(request.Sender, request.PacketNumber, request.CommandCode, request.SubAddress, request.Data);
           if (answer == null)
             continue;
@@ -90,12 +103,43 @@ namespace DeviceStandIn
     }
 
     /// <summary>
+    /// Serial number as 4 BCD bytes, highest digits first.
+    /// </summary>
+    protected static byte[] SerialNumberBcd(int serialNumber)
+    {
+      var bcd = new byte[4];
+      for (int i = 3; i >= 0; i--, serialNumber /= 100)
+        bcd[i] = Numerics.IntToBcd(serialNumber % 100);
+      return bcd;
+    }
+
+    /// <summary>
+    /// Time as WriteRTCHelper writes it: BCD second, minute, hour, day, day of week, month, year - 2000.
+    /// </summary>
+    protected static void RtcBcd(DateTime time, byte[] data)
+    {
+      data[0] = Numerics.IntToBcd(time.Second);
+      data[1] = Numerics.IntToBcd(time.Minute);
+      data[2] = Numerics.IntToBcd(time.Hour);
+      data[3] = Numerics.IntToBcd(time.Day);
+      data[4] = Numerics.IntToBcd((int)time.DayOfWeek);
+      data[5] = Numerics.IntToBcd(time.Month);
+      data[6] = Numerics.IntToBcd(time.Year % 100);
+    }
+
+    protected static DateTime RtcTime(byte[] data)
+    {
+      return new DateTime(2000 + Numerics.BcdToInt(data[6]), Numerics.BcdToInt(data[5]), Numerics.BcdToInt(data[3]),
+        Numerics.BcdToInt(data[2]), Numerics.BcdToInt(data[1]), Numerics.BcdToInt(data[0]));
+    }
+
+    /// <summary>
     /// Writes count data records into the data flash pages from address 0 (page ids from firstPageId);
     /// returns the record pointer (address of the next record).
     /// Page: 0-1 page id (little-endian), 2-3 DATAFLASH_EXTENDED_HEADER_MARK (the same in both loggers),
     /// then records of RECORD_LENGTH bytes: seconds since 2000-01-01 (big-endian), 6 channels of 2 bytes (big-endian).
     /// </summary>
-    public static uint WriteRecords(SparseMemory memory, ushort firstPageId, DateTime start, int count)
+    protected static uint WriteRecords(SparseMemory memory, ushort firstPageId, DateTime start, int count)
     {
       const int perPage = (DATA_PAGE_LENGTH - 4) / RECORD_LENGTH;
       uint pointer = 0;

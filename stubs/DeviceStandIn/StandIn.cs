@@ -37,6 +37,20 @@ namespace DeviceStandIn
           return new MspBootloaderDevice(serialNumber);
         case DevType.DeviceFlashMonitor:
           return new FlashMonitorDevice(serialNumber);
+        case DevType.DeviceRS485Logger:
+          return new RSLoggerDevice(serialNumber);
+        case DevType.DeviceCommeter:
+          return new CommeterDevice(serialNumber);
+        case DevType.DeviceSgxSensor:
+          return new SgxSensorDevice(serialNumber);
+        case DevType.DeviceLoraSensor:
+          return new LoraSensorDevice(serialNumber);
+        case DevType.DeviceWS2:
+          return new WebSensor2Device(serialNumber);
+        case DevType.DeviceMultilogger:
+          return new MultiloggerDevice(serialNumber);
+        case DevType.DeviceULogger:
+          return new ULoggerDevice(serialNumber);
         default:
           throw new ArgumentException("no stand-in for " + devType);
       }

@@ -108,6 +108,8 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger {
 			if (cmd.SuccDone) {
 				respDt = tmpPingResponseData;
 				logUser = tmpLoggedInUser ?? 0xff;
+				if (serialNumberEqualityCheckRequested && respDt.SerialNumber != serialNumberForEqualityCheck)
+					throw DevCommException.Create(string.Format(@"Expected device SN: {0}, detected device SN: {1}", serialNumberForEqualityCheck, respDt.SerialNumber), DevCommErrorEnum.ULogger_invalid_device_PN);
 				return false;
 			}
 

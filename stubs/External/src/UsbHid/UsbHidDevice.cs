@@ -1,4 +1,4 @@
-// Stand-in for the UsbHid library (CodeProject "C# USB HID Interface", customised): the "device" is a TCP connection to the device stand-in on 127.0.0.1 at the port in DEVICE_STANDIN_PORT.
+// Stand-in for the UsbHid library (CodeProject "C# USB HID Interface", customised): the "device" is the device stand-in on 127.0.0.1 at the port in DEVICE_STANDIN_PORT, one UDP datagram per message so that messages keep their bounds as HID reports do.
 using System;
 using System.Net.Sockets;
 using System.Threading;
@@ -21,7 +21,7 @@ namespace UsbHid
         private readonly int productId;
         private readonly string serialNumber;
 
-        private TcpClient client;
+        private UdpClient client;
         private Thread readThread;
 
         public UsbHidDevice(int vendorId, int productId, string serialNumber)
@@ -40,10 +40,8 @@ namespace UsbHid
             {
                 throw new InvalidOperationException(string.Format("USB HID device {0:X4}:{1:X4} {2} not found (DEVICE_STANDIN_PORT not set).", vendorId, productId, serialNumber));
             }
-            client = new TcpClient();
-            client.NoDelay = true;
-            client.Connect("127.0.0.1", port);
-            TcpClient readClient = client;
+            client = new UdpClient("127.0.0.1", port);
+            UdpClient readClient = client;
             readThread = new Thread(() => ReadReports(readClient));
             readThread.IsBackground = true;
             readThread.Start();
@@ -70,7 +68,7 @@ namespace UsbHid
             {
                 return false;
             }
-            client.GetStream().Write(message.Data, 0, message.Data.Length);
+            client.Send(message.Data, message.Data.Length);
             return true;
         }
 
@@ -79,22 +77,25 @@ namespace UsbHid
             Disconnect();
         }
 
-        private void ReadReports(TcpClient readClient)
+        private void ReadReports(UdpClient readClient)
         {
-            byte[] buffer = new byte[REPORT_LENGTH - 2];
             try
             {
-                NetworkStream stream = readClient.GetStream();
-                int count;
-                while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                while (true)
                 {
-                    byte[] report = new byte[REPORT_LENGTH];
-                    report[1] = (byte)count;
-                    Array.Copy(buffer, 0, report, 2, count);
-                    DataReceivedDelegate handler = DataReceived;
-                    if (handler != null)
+                    System.Net.IPEndPoint remote = null;
+                    byte[] data = readClient.Receive(ref remote);
+                    for (int offset = 0; offset < data.Length; offset += REPORT_LENGTH - 2)
                     {
-                        handler(report);
+                        int count = Math.Min(REPORT_LENGTH - 2, data.Length - offset);
+                        byte[] report = new byte[REPORT_LENGTH];
+                        report[1] = (byte)count;
+                        Array.Copy(data, offset, report, 2, count);
+                        DataReceivedDelegate handler = DataReceived;
+                        if (handler != null)
+                        {
+                            handler(report);
+                        }
                     }
                 }
             }

@@ -66,6 +66,9 @@ namespace Melvitia.CommService.Logic.OperationThreads.WebSensor2 {
             if (cmd.SuccDone) {
                 respDt = tmpPingResponseData;
                 loginResult = loginResultTmp;
+                if (serialNumberEqualityCheckRequested && respDt.SerialNumber != serialNumberForEqualityCheck) {
+                    throw DevCommException.Create($"Expected device SN: {serialNumberForEqualityCheck}, detected device SN: {respDt.SerialNumber}", DevCommErrorEnum.ResponseDetailsNotEqualToRequest);
+                }
                 return false;
             }
             return true;

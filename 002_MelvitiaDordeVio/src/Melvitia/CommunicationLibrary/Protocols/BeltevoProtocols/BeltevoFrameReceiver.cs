@@ -13,7 +13,8 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols
     /// </summary>
     internal static class BeltevoFrameReceiver
     {
-        private const int MAX_FRAME_LENGTH = 4096;
+        /// <summary>Room for the longest answer the op threads expect (16 pages = 4096 data bytes) with its header, CRC and COBS overhead.</summary>
+        private const int MAX_FRAME_LENGTH = 8192;
 
         /// <summary>
         /// Receives one frame, from FRAME_START to FRAME_END.
