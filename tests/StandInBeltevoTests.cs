@@ -187,8 +187,16 @@ namespace Melvitia.Tests
                 byte[] conf = keep.readConfResponseData.ConfData;
                 for (int i = 256; i < 768; i++)
                     conf[i] ^= 0x5A;
-                Ok<MultiloggerWriteConfResponseData>(Multilogger(standIn), OpType.OpWriteConfiguration,
-                    new MultiloggerWriteConfRequestData { AncestorTicket = ticket, PagesMask = Pages(1, 2), ConfData = conf });
+                byte[] records = device.Memory.Read(0, 3 * 4096);
+                var time = new DateTime(2030, 3, 4, 5, 6, 7);
+                var write = Ok<MultiloggerWriteConfResponseData>(Multilogger(standIn), OpType.OpWriteConfiguration, new MultiloggerWriteConfRequestData
+                {
+                    AncestorTicket = ticket, PagesMask = Pages(1, 2), ConfData = conf, ReadMeasuredDataRequested = true, DeleteMeasuredDataRequested = true,
+                    WriteToRTCRequested = true, WriteToRtcData = new MultiloggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now }
+                });
+                Assert.Equal(records, write.ReadDataMemoryResponseData.Data);
+                Assert.Equal(0u, device.RecordPointer);
+                AssertNear(time, DateTime.Now + device.RtcOffset);
                 Assert.Equal(SetupActEnum.Normal, device.SetupAct);
                 Assert.Equal(nConf + 1, device.NConf);
                 var read = Ok<MultiloggerReadConfResponseData>(Multilogger(standIn), OpType.OpReadConfiguration,
@@ -284,10 +292,11 @@ namespace Melvitia.Tests
                 DeviceIdent devIdent = devType == DevType.DeviceMultilogger ? Multilogger(standIn) : ULogger(standIn);
                 var (_, exception) = JobRunner.Run(devIdent, OpType.OpQuickFlashErase, null);
                 Assert.Equal(0x85, Assert.IsType<DevCommException>(exception).DeviceErrorResponseCode);
-                Assert.True(SpinWait.SpinUntil(() => device.SetupAct == SetupActEnum.Normal, 2000));
+                Assert.True(SpinWait.SpinUntil(() => (device is MultiloggerDevice m ? m.SetupAct : ((ULoggerDevice)device).SetupAct) == SetupActEnum.Normal, 2000));
                 device.ErrorAnswers.Clear();
                 var (response, _) = JobRunner.Run(devIdent, OpType.OpReadDataMemory, null);
-                Assert.Equal(3 * 4096, ((dynamic)response).Data.Length);
+                byte[] data = response is MultiloggerReadDataMemoryResponseData multilogger ? multilogger.Data : ((ULoggerReadDataMemoryResponseData)response).Data;
+                Assert.Equal(3 * 4096, data.Length);
             }
         }
 
@@ -421,8 +430,16 @@ namespace Melvitia.Tests
                 byte[] conf = keep.readConfResponseData.ConfData;
                 for (int i = 0; i < conf.Length; i++)
                     conf[i] ^= 0x3C;
-                Ok<ULoggerWriteConfResponseData>(ULogger(standIn), OpType.OpWriteConfiguration,
-                    new ULoggerWriteConfRequestData { AncestorTicket = ticket, SectionsMask = MemSectionsEnum.All, ConfData = conf });
+                byte[] records = device.Memory.Read(0, 3 * 4096);
+                var time = new DateTime(2030, 3, 4, 5, 6, 7);
+                var write = Ok<ULoggerWriteConfResponseData>(ULogger(standIn), OpType.OpWriteConfiguration, new ULoggerWriteConfRequestData
+                {
+                    AncestorTicket = ticket, SectionsMask = MemSectionsEnum.All, ConfData = conf, ReadMeasuredDataRequested = true, DeleteMeasuredDataRequested = true,
+                    WriteToRTCRequested = true, WriteToRtcData = new ULoggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now }
+                });
+                Assert.Equal(records, write.ReadDataMemoryResponseData.Data);
+                Assert.Equal(0u, device.RecordPointer);
+                AssertNear(time, DateTime.Now + device.RtcOffset);
                 Assert.Equal(SetupActEnum.Normal, device.SetupAct);
                 Assert.Equal(nConf + 1, device.NConf);
                 var read = Ok<ULoggerReadConfResponseData>(ULogger(standIn), OpType.OpReadConfiguration,

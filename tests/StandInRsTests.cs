@@ -16,7 +16,7 @@ using Xunit;
 namespace Melvitia.Tests
 {
     /// <summary>
-    /// RS-logger and Commeter jobs (TCP medium) and the device autodetection, each run as the program runs it against the device stand-in.
+    /// RS-logger and Commeter jobs (TCP medium), each run as the program runs it against the device stand-in.
     /// </summary>
     public class StandInRsTests
     {
@@ -328,15 +328,21 @@ namespace Melvitia.Tests
             }
         }
 
-        [Fact]
-        public void CommeterReadDataMemoryReadsTheLinesUpToTheEmptyOnes()
+        [Theory]
+        [InlineData(40)]
+        [InlineData(500)]
+        public void CommeterReadDataMemoryReadsTheLinesUpToTheEmptyOnesSkippingTheConfiguration(int usedLines)
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 var device = (CommeterDevice)standIn.Device;
+                for (int line = device.UsedLines; line < usedLines; line++)
+                    Array.Fill(device.Eeprom, (byte)line, CommeterDevice.LineAddress(line), 16);
+                device.UsedLines = usedLines;
                 var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadDataMemory, null);
                 Assert.Null(exception);
-                Assert.Equal(device.Eeprom.Take(device.UsedLines * 16), ((CommeterReadDataMemoryResponseData)response).Data);
+                byte[] expected = Enumerable.Range(0, usedLines).SelectMany(line => device.Eeprom.Skip(CommeterDevice.LineAddress(line)).Take(16)).ToArray();
+                Assert.Equal(expected, ((CommeterReadDataMemoryResponseData)response).Data);
             }
         }
 
@@ -390,7 +396,18 @@ namespace Melvitia.Tests
             }
         }
 
-        // ---- Autodetection ----
+    }
+
+    /// <summary>
+    /// Device autodetection over TCP against the device stand-in (a class of its own: the failing partial pings take the configured timeouts).
+    /// </summary>
+    public class StandInAutodetectTests
+    {
+        private static DevCommErrorEnum Error(Exception exception)
+        {
+            return Assert.IsType<DevCommException>(exception).Error;
+        }
+
 
         [Theory]
         [InlineData(DevType.DeviceRS485Logger)]
@@ -418,7 +435,7 @@ namespace Melvitia.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             var (_, exception) = JobRunner.Run(new DeviceIdent(DevType.DeviceUnknown, new ConnectionIdentTCPIP("127.0.0.1", port)),
-                OpType.OpAutodetectPing, null, 120000);
+                OpType.OpAutodetectPing, new AutodetectPingRequestData { OrderAndLimitList = new List<DevType> { DevType.DeviceCommeter } });
             Assert.Equal(DevCommErrorEnum.UNKNOWN_CONNECTION_OR_DEVICE, Error(exception));
         }
     }

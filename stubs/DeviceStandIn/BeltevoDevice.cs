@@ -5,6 +5,7 @@ using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
 using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
 using Melvitia.Utils.ConvertUtils;
+using MultiloggerConsts = Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.MultiloggerProtocol.Consts;
 
 namespace DeviceStandIn
 {
@@ -17,6 +18,9 @@ namespace DeviceStandIn
   /// </summary>
   public abstract class BeltevoDevice : Device
   {
+    public const int DATA_PAGE_LENGTH = 4096;
+    public const int RECORD_LENGTH = 16;
+
     readonly BeltevoProtocolsWithPNPacketBuilder packetBuilder = new BeltevoProtocolsWithPNPacketBuilder();
     readonly List<byte> frame = new List<byte>();
 
@@ -37,11 +41,6 @@ namespace DeviceStandIn
 
       public byte Code { get; private set; }
     }
-
-    /// <summary>
-    /// SetupAct register (WhatSetupActSays of the ping).
-    /// </summary>
-    public SetupActEnum SetupAct { get; set; }
 
     /// <summary>
     /// Commands answered with an error code (command code -> error code) instead of being handled.
@@ -149,7 +148,7 @@ namespace DeviceStandIn
         if (r % perPage == 0)
         {
           ushort id = (ushort)(firstPageId + r / perPage);
-          byte[] mark = Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.MultiloggerProtocol.Consts.DATAFLASH_EXTENDED_HEADER_MARK;
+          byte[] mark = MultiloggerConsts.DATAFLASH_EXTENDED_HEADER_MARK;
           memory.Write(page, new byte[] { (byte)id, (byte)(id >> 8), mark[0], mark[1] });
         }
         var record = new byte[RECORD_LENGTH];
@@ -169,10 +168,6 @@ namespace DeviceStandIn
       }
       return pointer;
     }
-
-    public const int DATA_PAGE_LENGTH = 4096;
-
-    public const int RECORD_LENGTH = 16;
 
     /// <summary>
     /// SetupAct register after the SetupAct command (0x1C) with pConf: 0 keeps the device for the PC

@@ -61,6 +61,11 @@ namespace DeviceStandIn
     public byte NConf { get; set; } = 0x10;
 
     /// <summary>
+    /// SetupAct register (WhatSetupActSays of the ping).
+    /// </summary>
+    public SetupActEnum SetupAct { get; set; }
+
+    /// <summary>
     /// RTC = local time + RtcOffset.
     /// </summary>
     public TimeSpan RtcOffset { get; set; } = TimeSpan.FromHours(-3);

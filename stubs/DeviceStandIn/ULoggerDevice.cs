@@ -64,6 +64,11 @@ namespace DeviceStandIn
     public byte NConf { get; set; } = 0x20;
 
     /// <summary>
+    /// SetupAct register (WhatSetupActSays of the ping).
+    /// </summary>
+    public SetupActEnum SetupAct { get; set; }
+
+    /// <summary>
     /// RTC = local time + RtcOffset.
     /// </summary>
     public TimeSpan RtcOffset { get; set; } = TimeSpan.FromHours(2);
@@ -229,6 +234,7 @@ namespace DeviceStandIn
             IdleMode = data[0];
           return new byte[0];
         case 0x20:
+          // 0-1 AState, 2-4 record pointer, 5-6 page id (big-endian), 7-10 IntTemp
           var states = new byte[30];
           states[2] = (byte)(RecordPointer >> 16);
           states[3] = (byte)(RecordPointer >> 8);
