@@ -1,6 +1,5 @@
 // Device stand-in for the Commeter: a plain stand-in for the hardware
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Melvitia.CommunicationLibrary.Protocols.CommeterProtocol;
@@ -26,10 +25,7 @@ namespace DeviceStandIn
     /// <summary>Data memory lines: 0x0000..0x7EFF without the 16 configuration lines.</summary>
     public const int DATA_LINES = RTC_BUFFER_ADDRESS / LINE_LENGTH - 16;
 
-    const int PAUSE_DROPS_BYTES_MS = 100;
-
-    readonly List<byte> received = new List<byte>();
-    DateTime lastReceivedUtc = DateTime.MinValue;
+    readonly ReceivedBytes received = new ReceivedBytes();
 
     public CommeterDevice(int serialNumber)
       : base(serialNumber)
@@ -98,11 +94,7 @@ namespace DeviceStandIn
 
     public override void Receive(byte[] data, Action<byte[]> reply)
     {
-      DateTime now = DateTime.UtcNow;
-      if ((now - lastReceivedUtc).TotalMilliseconds > PAUSE_DROPS_BYTES_MS)
-        received.Clear();
-      lastReceivedUtc = now;
-      received.AddRange(data);
+      received.Receive(data);
       while (received.Count >= 2)
       {
         int length;

@@ -21,10 +21,7 @@ namespace DeviceStandIn
 
     public const int DATA_MEMORY_ADDRESS = 0x200;
 
-    const int PAUSE_DROPS_BYTES_MS = 100;
-
-    readonly List<byte> received = new List<byte>();
-    DateTime lastReceivedUtc = DateTime.MinValue;
+    readonly ReceivedBytes received = new ReceivedBytes();
 
     public RSLoggerDevice(int serialNumber)
       : base(serialNumber)
@@ -112,11 +109,7 @@ namespace DeviceStandIn
 
     public override void Receive(byte[] data, Action<byte[]> reply)
     {
-      DateTime now = DateTime.UtcNow;
-      if ((now - lastReceivedUtc).TotalMilliseconds > PAUSE_DROPS_BYTES_MS)
-        received.Clear();
-      lastReceivedUtc = now;
-      received.AddRange(data);
+      received.Receive(data);
       while (received.Count >= 5)
       {
         byte[] request = received.Take(5).ToArray();
@@ -242,6 +235,25 @@ namespace DeviceStandIn
     {
       for (int i = 0; i < length; i++)
         image[index + i] = i < text.Length ? (byte)text[i] : (byte)0xFF;
+    }
+  }
+
+  /// <summary>
+  /// Bytes received from the host that make no whole request yet; those left over from before a pause are dropped.
+  /// </summary>
+  public class ReceivedBytes : List<byte>
+  {
+    const int PAUSE_DROPS_BYTES_MS = 100;
+
+    DateTime lastReceivedUtc = DateTime.MinValue;
+
+    public void Receive(byte[] data)
+    {
+      DateTime now = DateTime.UtcNow;
+      if ((now - lastReceivedUtc).TotalMilliseconds > PAUSE_DROPS_BYTES_MS)
+        Clear();
+      lastReceivedUtc = now;
+      AddRange(data);
     }
   }
 

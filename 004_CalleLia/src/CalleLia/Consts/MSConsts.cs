@@ -1,37 +1,21 @@
-using System;
 using System.Collections.Generic;
 
 namespace CalleLia.Consts
 {
     public static class MSConsts
     {
-        // single device model/kind specification
-        public class DevSpec
-        {
-            public string Model { get; private set; }
-            public int Kind { get; private set; }
-
-            public DevSpec(int kind, string aModel)
-            {
-                Kind = kind;
-                Model = aModel;
-            }
-        }
-
         // device specifications (MS multiloggers); the first commit holds no kind table for this serie, the models below are
         // the ones known here: extend them from the portal's device list
-        public static readonly Dictionary<int, DevSpec> devSpecs = new Dictionary<int, DevSpec>
+        private static readonly DevModelSpecs devSpecs = new DevModelSpecs(nameof(MSConsts), new Dictionary<int, string>
         {
-            { 1, new DevSpec(1, "MS6D") },
-            { 2, new DevSpec(2, "MS6R") },
-            { 3, new DevSpec(3, "MS55D") }
-        };
+            { 1, "MS6D" },
+            { 2, "MS6R" },
+            { 3, "MS55D" }
+        });
 
-        public static DevSpec GetDevSpec(int kind)
+        public static DevModelSpec GetDevSpec(int kind)
         {
-            if (!devSpecs.ContainsKey(kind))
-            { throw new ArgumentException(String.Format("{0}.{1} Unknown kind ({2})", nameof(MSConsts), nameof(GetDevSpec), kind)); }
-            return devSpecs[kind];
+            return devSpecs.GetDevSpec(kind);
         }
     }
 }

@@ -1,39 +1,23 @@
-using System;
 using System.Collections.Generic;
 
 namespace CalleLia.Consts
 {
     public static class WebSensorConsts
     {
-        // single device model/kind specification
-        public class DevSpec
-        {
-            public string Model { get; private set; }
-            public int Kind { get; private set; }
-
-            public DevSpec(int kind, string aModel)
-            {
-                Kind = kind;
-                Model = aModel;
-            }
-        }
-
         // device specifications (Web sensors); the first commit holds no kind table for this serie, the models below are
         // the ones known here: extend them from the portal's device list
-        public static readonly Dictionary<int, DevSpec> devSpecs = new Dictionary<int, DevSpec>
+        private static readonly DevModelSpecs devSpecs = new DevModelSpecs(nameof(WebSensorConsts), new Dictionary<int, string>
         {
-            { 1, new DevSpec(1, "T0310") },
-            { 2, new DevSpec(2, "T3310") },
-            { 3, new DevSpec(3, "T3311") },
-            { 4, new DevSpec(4, "T7310") },
-            { 5, new DevSpec(5, "P8510") }
-        };
+            { 1, "T0310" },
+            { 2, "T3310" },
+            { 3, "T3311" },
+            { 4, "T7310" },
+            { 5, "P8510" }
+        });
 
-        public static DevSpec GetDevSpec(int kind)
+        public static DevModelSpec GetDevSpec(int kind)
         {
-            if (!devSpecs.ContainsKey(kind))
-            { throw new ArgumentException(String.Format("{0}.{1} Unknown kind ({2})", nameof(WebSensorConsts), nameof(GetDevSpec), kind)); }
-            return devSpecs[kind];
+            return devSpecs.GetDevSpec(kind);
         }
     }
 }

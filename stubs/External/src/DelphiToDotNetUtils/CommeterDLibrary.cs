@@ -81,7 +81,7 @@ namespace DelphiToDotNetUtils
     }
 
     /// <summary>Converts a Commeter configuration block to the library structures and back.</summary>
-    public class CommeterDLibrary : IDisposable
+    public class CommeterDLibrary : ConfigurationLibrary<LibDConfiguration, LibDChannelConfiguration>
     {
         private const int IMAGE_LEN = 0x100;
         internal const int PASS_HASH_LEN = 16;
@@ -108,28 +108,11 @@ namespace DelphiToDotNetUtils
         private const byte RECORD_MODE_LINEAR = 1;
         private const byte RECORD_MODE_MANUAL = 2;
 
-        public CommeterDLibrary()
-        {
-            ErrorReports = new List<string>();
-            ChannelsConfiguration = new List<LibDChannelConfiguration>();
-        }
-
-        /// <summary>Errors of the last GetConfiguration/SetConfiguration.</summary>
-        public List<string> ErrorReports { get; private set; }
-
-        public LibDConfiguration Configuration { get; set; }
-
-        public List<LibDChannelConfiguration> ChannelsConfiguration { get; set; }
-
         /// <summary>Parses a configuration block read from a device.</summary>
         public void GetConfiguration(byte[] raw)
         {
-            ErrorReports.Clear();
-            if (raw == null || raw.Length < IMAGE_LEN)
-            {
-                ErrorReports.Add("The configuration block must have " + IMAGE_LEN + " bytes.");
+            if (!CheckImage(raw, IMAGE_LEN, "block"))
                 return;
-            }
             if (raw[IDX_RECORD_TYPE] != RECORD_TYPE)
             {
                 ErrorReports.Add("The block is not a configuration record (type 0x" + raw[IDX_RECORD_TYPE].ToString("X2") + ").");
@@ -221,11 +204,8 @@ namespace DelphiToDotNetUtils
             foreach (LibDChannelConfiguration ch in ChannelsConfiguration)
             {
                 int n = ch.ChanNumber;
-                if (n < 1 || n > CHANNEL_COUNT)
-                {
-                    ErrorReports.Add("There is no channel " + n + ".");
+                if (!CheckChannelNumber(n, CHANNEL_COUNT))
                     return;
-                }
 
                 int idx = IDX_CHANNELS + LEN_CHANNEL * (n - 1);
                 LibImage.SetBit(img, idx, 0, ch.ChanExists);
@@ -243,10 +223,6 @@ namespace DelphiToDotNetUtils
             }
 
             raw = img;
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -1,5 +1,6 @@
 // Part of the stand-ins for the Delphi configuration libraries (RSLoggerLibrary, CommeterDLibrary): field access to their EEPROM images.
 using System;
+using System.Collections.Generic;
 
 namespace DelphiToDotNetUtils
 {
@@ -144,6 +145,53 @@ namespace DelphiToDotNetUtils
             if (raw != null)
                 Array.Copy(raw, img, raw.Length);
             return img;
+        }
+    }
+
+    /// <summary>
+    /// What the configuration library wrappers share: the structures of the last parsed image, the errors of the last call
+    /// and the checks that start a conversion.
+    /// </summary>
+    public abstract class ConfigurationLibrary<TConfiguration, TChannelConfiguration> : IDisposable
+    {
+        protected ConfigurationLibrary()
+        {
+            ErrorReports = new List<string>();
+            ChannelsConfiguration = new List<TChannelConfiguration>();
+        }
+
+        /// <summary>Errors of the last GetConfiguration/SetConfiguration.</summary>
+        public List<string> ErrorReports { get; private set; }
+
+        public TConfiguration Configuration { get; set; }
+
+        public List<TChannelConfiguration> ChannelsConfiguration { get; set; }
+
+        /// <summary>Clears ErrorReports; false, with the error reported, when raw is shorter than imageLen.</summary>
+        protected bool CheckImage(byte[] raw, int imageLen, string imageName)
+        {
+            ErrorReports.Clear();
+            if (raw == null || raw.Length < imageLen)
+            {
+                ErrorReports.Add("The configuration " + imageName + " must have " + imageLen + " bytes.");
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>False, with the error reported, when there is no channel n (1..channelCount).</summary>
+        protected bool CheckChannelNumber(int n, int channelCount)
+        {
+            if (n < 1 || n > channelCount)
+            {
+                ErrorReports.Add("There is no channel " + n + ".");
+                return false;
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -86,6 +86,29 @@ namespace Melvitia.CommunicationLibrary.Protocols
         }
 
         /// <summary>
+        /// Throws DevCommException UnexpectedResponse when the answer's command code is not the one expected.
+        /// </summary>
+        protected static void CheckCommandCode(byte answered, byte expected)
+        {
+            if (answered != expected)
+            {
+                throw DevCommException.Create(string.Format("Command code 0x{0:X2} answered, 0x{1:X2} expected.", answered, expected), DevCommErrorEnum.UnexpectedResponse);
+            }
+        }
+
+        /// <summary>
+        /// Throws DevCommException UnexpectedResponse when the answer does not start with prefix (none expected when null).
+        /// </summary>
+        protected static void CheckAnswerPrefix(byte[] answer, byte[] prefix, string answerName)
+        {
+            prefix = prefix ?? new byte[0];
+            if (answer.Length < prefix.Length || !answer.Take(prefix.Length).SequenceEqual(prefix))
+            {
+                throw DevCommException.Create(answerName + " answer does not start with the expected bytes.", DevCommErrorEnum.UnexpectedResponse);
+            }
+        }
+
+        /// <summary>
         /// Drops the unread bytes and writes the packet.
         /// </summary>
         protected void WritePacket(byte[] rawPacket)

@@ -172,8 +172,9 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
 
         public override void Verify()
         {
-            if (readConfRequestData != null)
-                readConfRequestData.Verify();
+            if (readConfRequestData == null)
+                throw new ArgumentException("readConfRequestData must be set: it is read when the device NConf differs.");
+            readConfRequestData.Verify();
         }
     }
 

@@ -313,8 +313,9 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
 
         public override void Verify()
         {
-            if (readConfRequestData != null)
-                readConfRequestData.Verify();
+            if (readConfRequestData == null)
+                throw new ArgumentException("readConfRequestData must be set: it is read when the device NConf differs.");
+            readConfRequestData.Verify();
         }
     }
 

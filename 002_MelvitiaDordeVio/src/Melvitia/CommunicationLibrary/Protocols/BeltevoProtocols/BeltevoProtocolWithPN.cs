@@ -83,10 +83,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols
         {
             BeltevoProtocolWithPNResponse resp = (BeltevoProtocolWithPNResponse)response;
             BeltevoProtocolWithPNPacket packet = resp.PacketWithPN;
-            if (packet.CommandCode != resp.ExpectedCmdCode)
-            {
-                throw DevCommException.Create(string.Format("Command code 0x{0:X2} answered, 0x{1:X2} expected.", packet.CommandCode, resp.ExpectedCmdCode), DevCommErrorEnum.UnexpectedResponse);
-            }
+            CheckCommandCode(packet.CommandCode, resp.ExpectedCmdCode);
             if (resp.ExpectedSubAddress != null && !resp.ExpectedSubAddress.SequenceEqual(packet.SubAddress))
             {
                 throw DevCommException.Create(string.Format("Sub-address {0} answered, {1} expected.", BitConverter.ToString(packet.SubAddress), BitConverter.ToString(resp.ExpectedSubAddress)), DevCommErrorEnum.UnexpectedResponse);

@@ -53,10 +53,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.CommeterProtocol
         public override void CheckIfResponseExpected(Response response)
         {
             CommeterProtocolResponse resp = (CommeterProtocolResponse)response;
-            if (resp.Packet.CommandCode != resp.RequestCommandCode)
-            {
-                throw DevCommException.Create(string.Format("Command code 0x{0:X2} answered, 0x{1:X2} expected.", resp.Packet.CommandCode, resp.RequestCommandCode), DevCommErrorEnum.UnexpectedResponse);
-            }
+            CheckCommandCode(resp.Packet.CommandCode, resp.RequestCommandCode);
         }
 
         private void ReceiveAnswer(CommeterProtocolResponse resp, int firstTimeout, int nextTimeout)

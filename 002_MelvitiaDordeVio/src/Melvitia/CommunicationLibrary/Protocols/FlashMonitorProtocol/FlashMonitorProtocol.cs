@@ -1,9 +1,7 @@
-using System.Linq;
 using System.Threading;
 
 using Melvitia.CommunicationLibrary.Configurations;
 using Melvitia.CommunicationLibrary.PhysicalLayer;
-using Melvitia.Exceptions.DevComm;
 
 namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
 {
@@ -57,11 +55,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
             {
                 return;
             }
-            byte[] prefix = resp.ExpectedReceiveDataPrefix ?? new byte[0];
-            if (resp.Packet.RawPacket.Length < prefix.Length || !resp.Packet.RawPacket.Take(prefix.Length).SequenceEqual(prefix))
-            {
-                throw DevCommException.Create("Flash monitor answer does not start with the expected bytes.", DevCommErrorEnum.UnexpectedResponse);
-            }
+            CheckAnswerPrefix(resp.Packet.RawPacket, resp.ExpectedReceiveDataPrefix, "Flash monitor");
         }
     }
 }

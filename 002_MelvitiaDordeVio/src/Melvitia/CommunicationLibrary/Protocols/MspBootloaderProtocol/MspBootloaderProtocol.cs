@@ -1,8 +1,5 @@
-using System.Linq;
-
 using Melvitia.CommunicationLibrary.Configurations;
 using Melvitia.CommunicationLibrary.PhysicalLayer;
-using Melvitia.Exceptions.DevComm;
 
 namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
 {
@@ -47,11 +44,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
         public override void CheckIfResponseExpected(Response response)
         {
             MspBootloaderProtocolResponse resp = (MspBootloaderProtocolResponse)response;
-            byte[] prefix = resp.ExpectedReceiveDataPrefix ?? new byte[0];
-            if (resp.Packet.RawPacket.Length < prefix.Length || !resp.Packet.RawPacket.Take(prefix.Length).SequenceEqual(prefix))
-            {
-                throw DevCommException.Create("Bootloader answer does not start with the expected bytes.", DevCommErrorEnum.UnexpectedResponse);
-            }
+            CheckAnswerPrefix(resp.Packet.RawPacket, resp.ExpectedReceiveDataPrefix, "Bootloader");
         }
     }
 }

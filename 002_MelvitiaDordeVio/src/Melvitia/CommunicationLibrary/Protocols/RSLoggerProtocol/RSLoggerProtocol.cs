@@ -135,10 +135,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol
         public override void CheckIfResponseExpected(Response response)
         {
             RSLoggerProtocolResponse resp = (RSLoggerProtocolResponse)response;
-            if (resp.Packet.CommandCode != resp.RequestCommandCode)
-            {
-                throw DevCommException.Create(string.Format("Command code 0x{0:X2} answered, 0x{1:X2} expected.", resp.Packet.CommandCode, resp.RequestCommandCode), DevCommErrorEnum.UnexpectedResponse);
-            }
+            CheckCommandCode(resp.Packet.CommandCode, resp.RequestCommandCode);
         }
 
         private void ReceiveAnswer(RSLoggerProtocolResponse resp, int firstTimeout, int nextTimeout)

@@ -149,7 +149,7 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
     }
 
     /// <summary>Converts an RS-logger configuration image to the library structures and back.</summary>
-    public class RSLoggerLibrary : IDisposable
+    public class RSLoggerLibrary : ConfigurationLibrary<LibConfiguration, LibChannelConfiguration>
     {
         private const int IMAGE_LEN = 0x200;
         internal const int PASS_HASH_LEN = 16;
@@ -182,28 +182,11 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
         private const int LEN_CALIBRATION = 48;
         private const int IDX_ADC_LIN_CORR = 0x1F0;
 
-        public RSLoggerLibrary()
-        {
-            ErrorReports = new List<string>();
-            ChannelsConfiguration = new List<LibChannelConfiguration>();
-        }
-
-        /// <summary>Errors of the last GetConfiguration/SetConfiguration.</summary>
-        public List<string> ErrorReports { get; private set; }
-
-        public LibConfiguration Configuration { get; set; }
-
-        public List<LibChannelConfiguration> ChannelsConfiguration { get; set; }
-
         /// <summary>Parses a configuration image read from a device with the given firmware version.</summary>
         public void GetConfiguration(byte[] raw, int fw)
         {
-            ErrorReports.Clear();
-            if (raw == null || raw.Length < IMAGE_LEN)
-            {
-                ErrorReports.Add("The configuration image must have " + IMAGE_LEN + " bytes.");
+            if (!CheckImage(raw, IMAGE_LEN, "image"))
                 return;
-            }
             if (LibImage.GetUInt16(raw, IDX_DEVICE_TYPE) == 0xFFFF)
             {
                 ErrorReports.Add("The configuration image is erased (no device type).");
@@ -380,11 +363,8 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             foreach (LibChannelConfiguration ch in ChannelsConfiguration)
             {
                 int n = ch.ChanNumber;
-                if (n < 1 || n > CHANNEL_COUNT)
-                {
-                    ErrorReports.Add("There is no channel " + n + ".");
+                if (!CheckChannelNumber(n, CHANNEL_COUNT))
                     return;
-                }
 
                 int idx = IDX_CHANNELS + LEN_CHANNEL * (n - 1);
                 img[idx] = (byte)(ch.ChanDecimalPlaces << 5);
@@ -424,10 +404,6 @@ namespace Melvitia.DelphiToDotNetUtils.RSLogger
             }
 
             raw = img;
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
