@@ -1,6 +1,6 @@
 // Example for the CalleLia (004) and Common.NetStandard (005) libraries: calls the public entry points
 // of each job of issue 4 on data made here and prints what came back.
-// Run: BUILD_SLOT=callelia dotnet run --project examples/CalleLia
+// Run: dotnet run --project examples/CalleLia
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -8,7 +8,7 @@ namespace Melvitia.Configuration.Example
     /// <summary>
     /// Example of the configuration builders (003): for each device kind it makes a configuration, encodes it into the device image,
     /// decodes the image back and prints the round trip, then shows the builder's error for a damaged image.
-    /// Run: BUILD_SLOT=&lt;name&gt; dotnet run --project examples/Configuration
+    /// Run: dotnet run --project examples/Configuration
     /// </summary>
     internal static class Program
     {

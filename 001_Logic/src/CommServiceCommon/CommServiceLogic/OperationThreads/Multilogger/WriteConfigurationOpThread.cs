@@ -150,11 +150,11 @@ namespace Melvitia.CommService.Logic.OperationThreads.Multilogger
               if (WaitUntilCmdDoneWithSetErrorToOperation(cmd, false))
                 return;
             }
+            pagesSent++;
           }
 
           // *** send info about progress of writting ***
           page++;
-          pagesSent++;
           if (SetOpProgressRatio(writeConfBounds.TransformRatioToBounds((double)pagesSent / pagesToWrite)))
             return;
 
