@@ -3,6 +3,7 @@ using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol;
 using Melvitia.Exceptions.DevComm;
 using Melvitia.Utils.ConvertUtils;
+using ConvertUtils = Melvitia.Utils.ConvertUtils;
 using System;
 
 namespace Melvitia.CommService.Logic.OperationThreads.RSLogger
@@ -38,19 +39,19 @@ namespace Melvitia.CommService.Logic.OperationThreads.RSLogger
             
             try
             {                
-                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x08, Numerics.IntToBcd(batteryExpireDate.Day));
+                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x08, ConvertUtils.Numerics.IntToBcd(batteryExpireDate.Day));
                 if (WaitUntilCmdDoneWithSetErrorToOperation(cmd))
                     return;
 
-                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x09, Numerics.IntToBcd(batteryExpireDate.Month));
+                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x09, ConvertUtils.Numerics.IntToBcd(batteryExpireDate.Month));
                 if (WaitUntilCmdDoneWithSetErrorToOperation(cmd))
                     return;
 
-                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x0a, Numerics.IntToBcd(batteryExpireDate.Year / 100));
+                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x0a, ConvertUtils.Numerics.IntToBcd(batteryExpireDate.Year / 100));
                 if (WaitUntilCmdDoneWithSetErrorToOperation(cmd))
                     return;
 
-                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x0b, Numerics.IntToBcd(batteryExpireDate.Year % 100));
+                cmd = CreateCmd(ProtocolCommands.SCMD_EEMEM_WRITE_EWEN, 0x01, 0x0b, ConvertUtils.Numerics.IntToBcd(batteryExpireDate.Year % 100));
                 if (WaitUntilCmdDoneWithSetErrorToOperation(cmd))
                     return;
 
