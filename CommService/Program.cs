@@ -249,8 +249,6 @@ namespace Melvitia.CommService
     {
       if (value == null)
         return "null";
-      if (value is byte[] bytes)
-        return Convert.ToHexString(bytes);
       if (value is IEnumerable<byte> byteSeq)
         return Convert.ToHexString(byteSeq.ToArray());
       if (value is DateTime dt)

@@ -10,9 +10,9 @@ namespace Melvitia.Types
     {
         public MSPFloat(byte[] data, int index)
         {
-            RawValue = (uint)((data[index + 2] | (data[index + 3] << 8)) | ((data[index] | (data[index + 1] << 8)) << 16));
+            uint rawValue = (uint)((data[index + 2] | (data[index + 3] << 8)) | ((data[index] | (data[index + 1] << 8)) << 16));
             float value;
-            State = Numerics.RawToFloat(RawValue, out value);
+            State = Numerics.RawToFloat(rawValue, out value);
             Value = value;
         }
 
@@ -22,8 +22,6 @@ namespace Melvitia.Types
         public float Value { get; private set; }
 
         public FloatStateEnum State { get; private set; }
-
-        public uint RawValue { get; private set; }
 
         public override string ToString()
         {
