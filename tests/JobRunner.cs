@@ -4,6 +4,8 @@ using DeviceStandIn;
 using Melvitia.CommService.Common;
 using Melvitia.CommService.Logic;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
+using Melvitia.Exceptions.DevComm;
+using Xunit;
 
 namespace Melvitia.Tests
 {
@@ -36,6 +38,29 @@ namespace Melvitia.Tests
             Operations.Instance.GetOpResult(ticket, out response, out exception);
             Operations.Instance.CancelClient(ticket);
             return (response, exception);
+        }
+
+        /// <summary>
+        /// Runs the job and returns its response data, failing on an exception.
+        /// </summary>
+        public static T RunOk<T>(DeviceIdent devIdent, OpType opType, OpRequestData requestData = null, int timeoutMs = 30000) where T : OpResponseData
+        {
+            var (response, exception) = Run(devIdent, opType, requestData, timeoutMs);
+            Assert.Null(exception);
+            return (T)response;
+        }
+
+        /// <summary>
+        /// Runs the job that must fail with a DevCommException and returns its error.
+        /// </summary>
+        public static DevCommErrorEnum RunError(DeviceIdent devIdent, OpType opType, OpRequestData requestData = null, int timeoutMs = 30000)
+        {
+            return Error(Run(devIdent, opType, requestData, timeoutMs).Exception);
+        }
+
+        public static DevCommErrorEnum Error(Exception exception)
+        {
+            return Assert.IsType<DevCommException>(exception).Error;
         }
     }
 }

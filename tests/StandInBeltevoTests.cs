@@ -35,22 +35,6 @@ namespace Melvitia.Tests
         }
 
         /// <summary>
-        /// Runs the job and returns its response data, failing on an exception.
-        /// </summary>
-        private static T Ok<T>(DeviceIdent devIdent, OpType opType, OpRequestData requestData = null) where T : OpResponseData
-        {
-            var (response, exception) = JobRunner.Run(devIdent, opType, requestData);
-            Assert.Null(exception);
-            return (T)response;
-        }
-
-        private static DevCommErrorEnum Error(DeviceIdent devIdent, OpType opType, OpRequestData requestData = null)
-        {
-            var (_, exception) = JobRunner.Run(devIdent, opType, requestData);
-            return Assert.IsType<DevCommException>(exception).Error;
-        }
-
-        /// <summary>
         /// Starts KeepEditConfFromPcMode and waits for its answer; the operation goes on keeping the device.
         /// </summary>
         private static uint Keep(DeviceIdent devIdent, OpRequestData requestData, out OpResponseData response)
@@ -85,7 +69,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                var ping = Ok<MultiloggerPingResponseData>(Multilogger(standIn), OpType.OpPing);
+                var ping = JobRunner.RunOk<MultiloggerPingResponseData>(Multilogger(standIn), OpType.OpPing);
                 Assert.Equal(SN, ping.SerialNumber);
                 Assert.Equal(device.Firmware, ping.FW);
                 Assert.Equal(device.NConf, ping.NConf);
@@ -96,7 +80,7 @@ namespace Melvitia.Tests
         public void MultiloggerWithOtherSerialNumberFails()
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
-                Assert.Equal(DevCommErrorEnum.DeviceSerialNumberMissmatch, Error(Multilogger(standIn, 87654321), OpType.OpReadRTC));
+                Assert.Equal(DevCommErrorEnum.DeviceSerialNumberMissmatch, JobRunner.RunError(Multilogger(standIn, 87654321), OpType.OpReadRTC));
         }
 
         [Fact]
@@ -105,7 +89,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                var conf = Ok<MultiloggerReadConfResponseData>(Multilogger(standIn), OpType.OpReadConfiguration,
+                var conf = JobRunner.RunOk<MultiloggerReadConfResponseData>(Multilogger(standIn), OpType.OpReadConfiguration,
                     new MultiloggerReadConfRequestData { PagesMask = new BitArray(256, true), ReadDevicePcTime = true, ReadDeviceInfoData = true });
                 Assert.Equal(device.Memory.Read(MultiloggerDevice.CONF, 65536), conf.ConfData);
                 Assert.Equal(new byte[] { device.Firmware[0], device.Firmware[1], 0, device.SwApi }, conf.Version);
@@ -121,8 +105,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                Assert.Equal(device.Measured, Ok<MultiloggerReadCurrentMeasuredDataResponseData>(Multilogger(standIn), OpType.OpReadCurrentMeasuredData).data);
-                var states = Ok<MultiloggerReadCurrentDevStatesResponseData>(Multilogger(standIn), OpType.OpReadCurrentDevStates);
+                Assert.Equal(device.Measured, JobRunner.RunOk<MultiloggerReadCurrentMeasuredDataResponseData>(Multilogger(standIn), OpType.OpReadCurrentMeasuredData).data);
+                var states = JobRunner.RunOk<MultiloggerReadCurrentDevStatesResponseData>(Multilogger(standIn), OpType.OpReadCurrentDevStates);
                 Assert.Equal(device.DevStates, states.Data);
                 Assert.Equal(SN, states.PingResponseData.SerialNumber);
             }
@@ -136,7 +120,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                var marks = Ok<MultiloggerReadMinMaxTimeMarksResponseData>(Multilogger(standIn), OpType.OpReadMinMaxTimeMarks,
+                var marks = JobRunner.RunOk<MultiloggerReadMinMaxTimeMarksResponseData>(Multilogger(standIn), OpType.OpReadMinMaxTimeMarks,
                     new MultiloggerReadMinMaxTimeMarksRequestData { Behaviour = behaviour });
                 Assert.Equal(behaviour == ReadMinMaxTimeMarkBehaviourEnum.GetReferenceTimestamp ? device.TimeMarks : device.RtcCalibration, marks.Data);
             }
@@ -148,7 +132,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                var memory = Ok<MultiloggerReadDataMemoryResponseData>(Multilogger(standIn), OpType.OpReadDataMemory);
+                var memory = JobRunner.RunOk<MultiloggerReadDataMemoryResponseData>(Multilogger(standIn), OpType.OpReadDataMemory);
                 Assert.Equal(3 * 4096, memory.Data.Length);
                 Assert.Equal(device.Memory.Read(0, 3 * 4096), memory.Data);
                 Assert.Equal(device.HardwareKey, memory.ReadConfData.DeviceInfoData.Skip(9).Take(6));
@@ -161,8 +145,8 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpQuickFlashErase);
-                Assert.Empty(Ok<MultiloggerReadDataMemoryResponseData>(Multilogger(standIn), OpType.OpReadDataMemory).Data);
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpQuickFlashErase);
+                Assert.Empty(JobRunner.RunOk<MultiloggerReadDataMemoryResponseData>(Multilogger(standIn), OpType.OpReadDataMemory).Data);
                 Assert.Equal(SetupActEnum.Normal, ((MultiloggerDevice)standIn.Device).SetupAct);
             }
         }
@@ -189,7 +173,7 @@ namespace Melvitia.Tests
                     conf[i] ^= 0x5A;
                 byte[] records = device.Memory.Read(0, 3 * 4096);
                 var time = new DateTime(2030, 3, 4, 5, 6, 7);
-                var write = Ok<MultiloggerWriteConfResponseData>(Multilogger(standIn), OpType.OpWriteConfiguration, new MultiloggerWriteConfRequestData
+                var write = JobRunner.RunOk<MultiloggerWriteConfResponseData>(Multilogger(standIn), OpType.OpWriteConfiguration, new MultiloggerWriteConfRequestData
                 {
                     AncestorTicket = ticket, PagesMask = Pages(1, 2), ConfData = conf, ReadMeasuredDataRequested = true, DeleteMeasuredDataRequested = true,
                     WriteToRTCRequested = true, WriteToRtcData = new MultiloggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now }
@@ -199,7 +183,7 @@ namespace Melvitia.Tests
                 AssertNear(time, DateTime.Now + device.RtcOffset);
                 Assert.Equal(SetupActEnum.Normal, device.SetupAct);
                 Assert.Equal(nConf + 1, device.NConf);
-                var read = Ok<MultiloggerReadConfResponseData>(Multilogger(standIn), OpType.OpReadConfiguration,
+                var read = JobRunner.RunOk<MultiloggerReadConfResponseData>(Multilogger(standIn), OpType.OpReadConfiguration,
                     new MultiloggerReadConfRequestData { PagesMask = Pages(1, 2) });
                 Assert.Equal(conf.Skip(256).Take(512), read.ConfData.Skip(256).Take(512));
             }
@@ -211,10 +195,10 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                AssertNear(DateTime.Now + device.RtcOffset, Ok<MultiloggerReadFromRtcResponseData>(Multilogger(standIn), OpType.OpReadRTC).DtDevice);
+                AssertNear(DateTime.Now + device.RtcOffset, JobRunner.RunOk<MultiloggerReadFromRtcResponseData>(Multilogger(standIn), OpType.OpReadRTC).DtDevice);
                 var time = new DateTime(2031, 7, 15, 10, 20, 30);
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpWriteRTC, new MultiloggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now });
-                AssertNear(time, Ok<MultiloggerReadFromRtcResponseData>(Multilogger(standIn), OpType.OpReadRTC).DtDevice);
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpWriteRTC, new MultiloggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now });
+                AssertNear(time, JobRunner.RunOk<MultiloggerReadFromRtcResponseData>(Multilogger(standIn), OpType.OpReadRTC).DtDevice);
             }
         }
 
@@ -226,7 +210,7 @@ namespace Melvitia.Tests
                 var device = (MultiloggerDevice)standIn.Device;
                 var mask = new BitArray(16);
                 mask[9] = true;
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpClearCounterAndMinMaxValues,
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpClearCounterAndMinMaxValues,
                     new MultiloggerClearCounterAndMinMaxValuesRequestData { Switch = MultiloggerClearCounterAndMinMaxSwitchEnum.Switch, ClearMinMaxChannelsMask = mask });
                 byte[] value9 = device.Measured.Skip(14 + 9 * 12).Take(4).ToArray();
                 Assert.Equal(value9.Concat(value9).Concat(value9), device.Measured.Skip(14 + 9 * 12).Take(12));
@@ -241,7 +225,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpDeactAlarms,
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpDeactAlarms,
                     new MultiloggerDeactAlarmsRequestData { Switch = MultiloggerDeactAlarmSwitchEnum.Switch, Pin = 4321 });
                 Assert.Equal((byte)1, device.DeactAlarmsSwitch);
                 Assert.Equal(4321u, device.DeactAlarmsPin);
@@ -255,11 +239,11 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 var device = (MultiloggerDevice)standIn.Device;
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerSetSupplyRegisters, new MultiloggerSetSupplyRegistersRequestData { Aux0 = 0x12, Aux1 = 0x34 });
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerSetSupplyRegisters, new MultiloggerSetSupplyRegistersRequestData { Aux0 = 0x12, Aux1 = 0x34 });
                 Assert.Equal(new byte[] { 0x12, 0x34 }, device.SupplyRegisters);
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerEnterServiceMode);
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerEnterServiceMode);
                 Assert.Equal(1, device.ServiceMode);
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerReset);
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerReset);
                 Assert.Equal(1, device.Resets);
                 Assert.Equal(0, device.ServiceMode);
             }
@@ -271,8 +255,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceMultilogger))
             {
                 byte[] data = Enumerable.Range(0, 20).Select(i => (byte)(0xC0 + i)).ToArray();
-                Ok<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerWriteEEPROMDigiSond, new MultiloggerWriteEEPROMDigiSondRequestData { InputIndex = 2, Data = data });
-                var read = Ok<MultiloggerReadEEPROMDigiSondResponseData>(Multilogger(standIn), OpType.OpMultiloggerReadEEPROMDigiSond,
+                JobRunner.RunOk<OpResponseData>(Multilogger(standIn), OpType.OpMultiloggerWriteEEPROMDigiSond, new MultiloggerWriteEEPROMDigiSondRequestData { InputIndex = 2, Data = data });
+                var read = JobRunner.RunOk<MultiloggerReadEEPROMDigiSondResponseData>(Multilogger(standIn), OpType.OpMultiloggerReadEEPROMDigiSond,
                     new MultiloggerReadEEPROMDigiSondRequestData { InputIndex = 2 });
                 Assert.Equal(2, read.InputIndex);
                 Assert.Equal(data.Concat(Enumerable.Repeat((byte)0xFF, 12)), read.Data.Skip(0x50).Take(32));
@@ -287,12 +271,12 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(devType))
             {
-                var device = (BeltevoDevice)standIn.Device;
+                var device = (LoggerDevice)standIn.Device;
                 device.ErrorAnswers[0x1A] = 0x85;
                 DeviceIdent devIdent = devType == DevType.DeviceMultilogger ? Multilogger(standIn) : ULogger(standIn);
                 var (_, exception) = JobRunner.Run(devIdent, OpType.OpQuickFlashErase, null);
                 Assert.Equal(0x85, Assert.IsType<DevCommException>(exception).DeviceErrorResponseCode);
-                Assert.True(SpinWait.SpinUntil(() => (device is MultiloggerDevice m ? m.SetupAct : ((ULoggerDevice)device).SetupAct) == SetupActEnum.Normal, 2000));
+                Assert.True(SpinWait.SpinUntil(() => device.SetupAct == SetupActEnum.Normal, 2000));
                 device.ErrorAnswers.Clear();
                 var (response, _) = JobRunner.Run(devIdent, OpType.OpReadDataMemory, null);
                 byte[] data = response is MultiloggerReadDataMemoryResponseData multilogger ? multilogger.Data : ((ULoggerReadDataMemoryResponseData)response).Data;
@@ -311,7 +295,7 @@ namespace Melvitia.Tests
             {
                 var device = (ULoggerDevice)standIn.Device;
                 device.CompactPing = compactPing;
-                var ping = Ok<ULoggerPingResponseData>(ULogger(standIn), OpType.OpPing);
+                var ping = JobRunner.RunOk<ULoggerPingResponseData>(ULogger(standIn), OpType.OpPing);
                 Assert.Equal(SN, ping.SerialNumber);
                 Assert.Equal(device.Firmware, ping.FW);
                 Assert.Equal(device.NConf, ping.NConf);
@@ -323,7 +307,7 @@ namespace Melvitia.Tests
         public void ULoggerWithOtherSerialNumberFails()
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
-                Assert.Equal(DevCommErrorEnum.ULogger_invalid_device_PN, Error(ULogger(standIn, 87654321), OpType.OpReadRTC));
+                Assert.Equal(DevCommErrorEnum.ULogger_invalid_device_PN, JobRunner.RunError(ULogger(standIn, 87654321), OpType.OpReadRTC));
         }
 
         [Fact]
@@ -332,7 +316,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                var states = Ok<ULoggerReadCurrentDevStatesResponseData>(ULogger(standIn), OpType.OpReadCurrentDevStates);
+                var states = JobRunner.RunOk<ULoggerReadCurrentDevStatesResponseData>(ULogger(standIn), OpType.OpReadCurrentDevStates);
                 Assert.Equal(device.RecordPointer, states.RecordPointerAddr);
                 Assert.Equal(device.FirstPageId, states.PageId);
                 Assert.Equal(SN, states.PingResponseData.SerialNumber);
@@ -347,7 +331,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                var measured = Ok<ULoggerReadCurrentMeasuredDataResponseData>(ULogger(standIn), OpType.OpReadCurrentMeasuredData,
+                var measured = JobRunner.RunOk<ULoggerReadCurrentMeasuredDataResponseData>(ULogger(standIn), OpType.OpReadCurrentMeasuredData,
                     new ULoggerReadCurrentMeasuredDataRequestData { BasicVariantRequested = basic });
                 Assert.Equal(device.MaxValues[7], (measured.MaxValues[7][2] << 8) | measured.MaxValues[7][3]);
                 Assert.Equal(device.Alarm2, measured.Alarm2);
@@ -361,10 +345,10 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                AssertNear(DateTime.Now + device.RtcOffset, Ok<ULoggerReadFromRtcResponseData>(ULogger(standIn), OpType.OpReadRTC).DtDevice);
+                AssertNear(DateTime.Now + device.RtcOffset, JobRunner.RunOk<ULoggerReadFromRtcResponseData>(ULogger(standIn), OpType.OpReadRTC).DtDevice);
                 var time = new DateTime(2029, 2, 28, 23, 59, 50);
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpWriteRTC, new ULoggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now });
-                AssertNear(time, Ok<ULoggerReadFromRtcResponseData>(ULogger(standIn), OpType.OpReadRTC).DtDevice);
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpWriteRTC, new ULoggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now });
+                AssertNear(time, JobRunner.RunOk<ULoggerReadFromRtcResponseData>(ULogger(standIn), OpType.OpReadRTC).DtDevice);
             }
         }
 
@@ -374,7 +358,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                var conf = Ok<ULoggerReadConfResponseData>(ULogger(standIn), OpType.OpReadConfiguration,
+                var conf = JobRunner.RunOk<ULoggerReadConfResponseData>(ULogger(standIn), OpType.OpReadConfiguration,
                     new ULoggerReadConfRequestData { SectionsMask = MemSectionsEnum.All, ReadFromRtcRequested = true, ReadDeviceInfoData = true });
                 Assert.Equal(device.Memory.Read(0x81001900, 256), conf.ConfData.Take(256));
                 Assert.Equal(device.Memory.Read(0x81001800, 256), conf.ConfData.Skip(256).Take(256));
@@ -392,7 +376,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                var memory = Ok<ULoggerReadDataMemoryResponseData>(ULogger(standIn), OpType.OpReadDataMemory);
+                var memory = JobRunner.RunOk<ULoggerReadDataMemoryResponseData>(ULogger(standIn), OpType.OpReadDataMemory);
                 Assert.Equal(3 * 4096, memory.Data.Length);
                 Assert.Equal(device.Memory.Read(0, 3 * 4096), memory.Data);
                 Assert.Equal(device.Memory.Read(0x82002400, 0x4000), memory.AdditionalData);
@@ -406,8 +390,8 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpQuickFlashErase);
-                Assert.Empty(Ok<ULoggerReadDataMemoryResponseData>(ULogger(standIn), OpType.OpReadDataMemory).Data);
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpQuickFlashErase);
+                Assert.Empty(JobRunner.RunOk<ULoggerReadDataMemoryResponseData>(ULogger(standIn), OpType.OpReadDataMemory).Data);
             }
         }
 
@@ -432,7 +416,7 @@ namespace Melvitia.Tests
                     conf[i] ^= 0x3C;
                 byte[] records = device.Memory.Read(0, 3 * 4096);
                 var time = new DateTime(2030, 3, 4, 5, 6, 7);
-                var write = Ok<ULoggerWriteConfResponseData>(ULogger(standIn), OpType.OpWriteConfiguration, new ULoggerWriteConfRequestData
+                var write = JobRunner.RunOk<ULoggerWriteConfResponseData>(ULogger(standIn), OpType.OpWriteConfiguration, new ULoggerWriteConfRequestData
                 {
                     AncestorTicket = ticket, SectionsMask = MemSectionsEnum.All, ConfData = conf, ReadMeasuredDataRequested = true, DeleteMeasuredDataRequested = true,
                     WriteToRTCRequested = true, WriteToRtcData = new ULoggerWriteToRtcRequestData { DtDevice = time, DtCommService = DateTime.Now }
@@ -442,7 +426,7 @@ namespace Melvitia.Tests
                 AssertNear(time, DateTime.Now + device.RtcOffset);
                 Assert.Equal(SetupActEnum.Normal, device.SetupAct);
                 Assert.Equal(nConf + 1, device.NConf);
-                var read = Ok<ULoggerReadConfResponseData>(ULogger(standIn), OpType.OpReadConfiguration,
+                var read = JobRunner.RunOk<ULoggerReadConfResponseData>(ULogger(standIn), OpType.OpReadConfiguration,
                     new ULoggerReadConfRequestData { SectionsMask = MemSectionsEnum.All });
                 Assert.Equal(conf.Take(128), read.ConfData.Take(128));
                 Assert.Equal(conf.Skip(256).Take(256), read.ConfData.Skip(256).Take(256));
@@ -456,7 +440,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpDeactAlarms, new ULoggerDeactAlarmsRequestData { Switch = ULoggerDeactAlarmSwitchEnum.SP1, Pin = 77 });
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpDeactAlarms, new ULoggerDeactAlarmsRequestData { Switch = ULoggerDeactAlarmSwitchEnum.SP1, Pin = 77 });
                 Assert.Equal(0, device.Alarm1);
                 Assert.Equal(1, device.Alarm2);
                 Assert.Equal(77u, device.DeactAlarmsPin);
@@ -471,7 +455,7 @@ namespace Melvitia.Tests
                 var device = (ULoggerDevice)standIn.Device;
                 var mask = new BitArray(8);
                 mask[2] = true;
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpClearCounterAndMinMaxValues,
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpClearCounterAndMinMaxValues,
                     new ULoggerClearCounterAndMinMaxValuesRequestData { Switch = ULoggerClearCounterAndMinMaxSwitchEnum.ONCE, ChannelsMask = mask });
                 Assert.Equal((byte)ULoggerClearCounterAndMinMaxSwitchEnum.ONCE, device.ClearSwitch);
                 Assert.Equal(device.Values[2], device.MinValues[2]);
@@ -488,7 +472,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpControlDevice, new ULoggerControlDeviceRequestData { Action = action });
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpControlDevice, new ULoggerControlDeviceRequestData { Action = action });
                 Assert.Equal(action != ULoggerControlDeviceEnum.ShutDown, device.DevOn);
                 Assert.Equal(action == ULoggerControlDeviceEnum.Reboot ? 1 : 0, device.Reboots);
                 Assert.Equal(action == ULoggerControlDeviceEnum.QuickIdle ? 3 : 0, device.IdleMode);
@@ -501,8 +485,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 byte[] data = Enumerable.Range(0, 40).Select(i => (byte)(i * 11)).ToArray();
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceWrite, new ULoggerServiceWriteRequestData { Address = 0x8E030010, Data = data });
-                var read = Ok<ULoggerServiceReadResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceRead,
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceWrite, new ULoggerServiceWriteRequestData { Address = 0x8E030010, Data = data });
+                var read = JobRunner.RunOk<ULoggerServiceReadResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceRead,
                     new ULoggerServiceReadRequestData { Address = 0x8E030000, NumPages = 17 });
                 Assert.Equal(17 * 256, read.Data.Length);
                 Assert.Equal(data, read.Data.Skip(0x10).Take(40));
@@ -515,8 +499,8 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpULoggerFlashErase, new ULoggerFlashEraseRequestData { Switch = ULoggerFlashErasePartEnum.Bootloader });
-                var read = Ok<ULoggerServiceReadResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceRead,
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpULoggerFlashErase, new ULoggerFlashEraseRequestData { Switch = ULoggerFlashErasePartEnum.Bootloader });
+                var read = JobRunner.RunOk<ULoggerServiceReadResponseData>(ULogger(standIn), OpType.OpRSLoggerServiceRead,
                     new ULoggerServiceReadRequestData { Address = 0x8E1B0000, NumPages = 256 });
                 Assert.All(read.Data, b => Assert.Equal(0xFF, b));
             }
@@ -528,8 +512,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceULogger))
             {
                 var device = (ULoggerDevice)standIn.Device;
-                Assert.Equal(device.RawData, Ok<ULoggerReadRawDataResponseData>(ULogger(standIn), OpType.OpReadRawData).Data);
-                Ok<OpResponseData>(ULogger(standIn), OpType.OpULoggerEnterServiceMode, new ULoggerEnterServiceModeRequestData { Mode = ULoggerEnterServiceModeEnum.OverrideLockedHw });
+                Assert.Equal(device.RawData, JobRunner.RunOk<ULoggerReadRawDataResponseData>(ULogger(standIn), OpType.OpReadRawData).Data);
+                JobRunner.RunOk<OpResponseData>(ULogger(standIn), OpType.OpULoggerEnterServiceMode, new ULoggerEnterServiceModeRequestData { Mode = ULoggerEnterServiceModeEnum.OverrideLockedHw });
                 Assert.Equal(3, device.ServiceMode);
             }
         }
@@ -546,11 +530,11 @@ namespace Melvitia.Tests
             {
                 var device = (ULoggerDevice)standIn.Device;
                 device.SecureComm = true;
-                var login = Ok<ULoggerLoginResponseData>(ULogger(standIn), OpType.OpULoggerLogin,
+                var login = JobRunner.RunOk<ULoggerLoginResponseData>(ULogger(standIn), OpType.OpULoggerLogin,
                     new ULoggerLoginRequestData { SecureCommCredentials = Credentials("operator", "op-pass") });
                 Assert.Equal(2, login.LogUser);
                 Assert.Equal(DevCommErrorEnum.ULogger_invalid_username_or_password__when_secure_comm_requested,
-                    Error(ULogger(standIn), OpType.OpULoggerLogin, new ULoggerLoginRequestData { SecureCommCredentials = Credentials("operator", "wrong") }));
+                    JobRunner.RunError(ULogger(standIn), OpType.OpULoggerLogin, new ULoggerLoginRequestData { SecureCommCredentials = Credentials("operator", "wrong") }));
                 Assert.Null(device.LoggedInUser);
             }
         }
@@ -568,11 +552,11 @@ namespace Melvitia.Tests
                     PasswordType = SecureCommCredentials.PasswordTypeEnum.Sha1,
                     Sha1Pass = System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.Default.GetBytes("secret"))
                 };
-                var measured = Ok<ULoggerReadCurrentMeasuredDataResponseData>(ULogger(standIn), OpType.OpReadCurrentMeasuredData,
+                var measured = JobRunner.RunOk<ULoggerReadCurrentMeasuredDataResponseData>(ULogger(standIn), OpType.OpReadCurrentMeasuredData,
                     new ULoggerReadCurrentMeasuredDataRequestData { SecureCommCredentials = credentials });
                 Assert.Equal(device.Alarm1, measured.Alarm1);
                 Assert.Equal((byte?)1, device.LoggedInUser);
-                Assert.Equal(DevCommErrorEnum.ULogger_secure_comm_requested_but_no_credentials_provided, Error(ULogger(standIn), OpType.OpReadRTC));
+                Assert.Equal(DevCommErrorEnum.ULogger_secure_comm_requested_but_no_credentials_provided, JobRunner.RunError(ULogger(standIn), OpType.OpReadRTC));
             }
         }
     }

@@ -30,9 +30,8 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceXPort))
             {
-                var (response, exception) = JobRunner.Run(XPort(standIn), OpType.OpReadConfiguration, new XPortReadConfRequestData { Area = AreaEnum.Expert });
-                Assert.Null(exception);
-                Assert.Equal(((XPortDevice)standIn.Device).Areas[AreaEnum.Expert], ((XPortReadConfResponseData)response).Data);
+                var conf = JobRunner.RunOk<XPortReadConfResponseData>(XPort(standIn), OpType.OpReadConfiguration, new XPortReadConfRequestData { Area = AreaEnum.Expert });
+                Assert.Equal(((XPortDevice)standIn.Device).Areas[AreaEnum.Expert], conf.Data);
             }
         }
 
@@ -44,9 +43,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceXPort))
             {
                 byte[] data = Enumerable.Range(0, Consts.AREA_LENS[AreaEnum.Channel1]).Select(i => (byte)(255 - i)).ToArray();
-                var (_, exception) = JobRunner.Run(XPort(standIn), OpType.OpWriteConfiguration,
+                JobRunner.RunOk<OpResponseData>(XPort(standIn), OpType.OpWriteConfiguration,
                     new XPortWriteConfRequestData { Area = AreaEnum.Channel1, Data = data, ResetRequested = reset });
-                Assert.Null(exception);
                 var device = (XPortDevice)standIn.Device;
                 Assert.Equal(data, device.Areas[AreaEnum.Channel1]);
                 Assert.Equal(reset ? 1 : 0, device.Resets);
@@ -72,8 +70,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceXPort))
             {
-                var (_, exception) = JobRunner.Run(XPort(standIn), OpType.OpXportReset, null);
-                Assert.Null(exception);
+                JobRunner.RunOk<OpResponseData>(XPort(standIn), OpType.OpXportReset, null);
                 Assert.Equal(Enum.GetValues(typeof(VersionEnum)).Length, ((XPortDevice)standIn.Device).Resets);
             }
         }
@@ -126,8 +123,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = StartMspWithOldFirmware(vectors))
             {
                 MspBootloaderUpgradeFWRequestData request = MspRequest(vectors);
-                var (_, exception) = JobRunner.Run(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000);
-                Assert.Null(exception);
+                JobRunner.RunOk<OpResponseData>(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000);
                 var device = (MspBootloaderDevice)standIn.Device;
                 int[] programmed = Enumerable.Range(0, 0x48000).Where(a => request.FwMask[a] || request.BslFwMask[a]).ToArray();
                 Assert.Equal(programmed.Select(a => request.FwMask[a] ? request.Fw[a] : request.BslFw[a]), programmed.Select(a => device.Memory[a]));
@@ -141,8 +137,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = StartMspWithOldFirmware(Enumerable.Range(0x20, 32).Select(i => (byte)i).ToArray()))
             {
-                var (_, exception) = JobRunner.Run(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, MspRequest(new byte[32]), 60000);
-                Assert.Equal(DevCommErrorEnum.UnexpectedResponse, Assert.IsType<DevCommException>(exception).Error);
+                Assert.Equal(DevCommErrorEnum.UnexpectedResponse, JobRunner.RunError(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, MspRequest(new byte[32]), 60000));
                 Assert.Equal(0, ((MspBootloaderDevice)standIn.Device).Resets);
             }
         }
@@ -159,8 +154,7 @@ namespace Melvitia.Tests
                     request.Fw[a] = 0xFF;
                     request.FwMask[a] = true;
                 }
-                var (_, exception) = JobRunner.Run(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000);
-                Assert.Equal(DevCommErrorEnum.FileAndDevMemMismatch, Assert.IsType<DevCommException>(exception).Error);
+                Assert.Equal(DevCommErrorEnum.FileAndDevMemMismatch, JobRunner.RunError(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000));
             }
         }
 
@@ -178,9 +172,8 @@ namespace Melvitia.Tests
                     request.Fw[a] = (byte)(a * 5);
                     request.FwMask[a] = (a >= 0x1100 && a <= 0x1120) || (a >= 0x3000 && a < 0x3005);
                 }
-                var (_, exception) = JobRunner.Run(new DeviceIdent(DevType.DeviceFlashMonitor, new ConnectionIdentTCPIP("127.0.0.1", standIn.Port)),
+                JobRunner.RunOk<OpResponseData>(new DeviceIdent(DevType.DeviceFlashMonitor, new ConnectionIdentTCPIP("127.0.0.1", standIn.Port)),
                     OpType.OpMspBootloaderUpgradeFw, request, 60000);
-                Assert.Null(exception);
                 Assert.Equal(Enumerable.Range(0, 64512).Select(a => request.FwMask[a] ? request.Fw[a] : (byte)0xFF), device.Memory.Take(64512));
                 Assert.Equal(1, device.Resets);
             }

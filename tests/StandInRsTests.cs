@@ -27,11 +27,6 @@ namespace Melvitia.Tests
             return new DeviceIdent(devType, new ConnectionIdentTCPIP("127.0.0.1", standIn.Port)) { SerialNumber = sn };
         }
 
-        private static DevCommErrorEnum Error(Exception exception)
-        {
-            return Assert.IsType<DevCommException>(exception).Error;
-        }
-
         private static void AssertClose(DateTime expected, DateTime actual)
         {
             Assert.True((expected - actual).Duration() < TimeSpan.FromSeconds(3), string.Format("{0} is not close to {1}", actual, expected));
@@ -55,7 +50,7 @@ namespace Melvitia.Tests
                     new RSLoggerRequestData { CompanyCode = requestCode });
                 if (!passes)
                 {
-                    Assert.Equal(DevCommErrorEnum.CompanyCodeIsNotMet, Error(exception));
+                    Assert.Equal(DevCommErrorEnum.CompanyCodeIsNotMet, JobRunner.Error(exception));
                     return;
                 }
                 Assert.Null(exception);
@@ -77,7 +72,7 @@ namespace Melvitia.Tests
                 var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn, identSn), OpType.OpReadRTC, null);
                 if (identSn != SN)
                 {
-                    Assert.Equal(DevCommErrorEnum.SerialNumberMismatch, Error(exception));
+                    Assert.Equal(DevCommErrorEnum.SerialNumberMismatch, JobRunner.Error(exception));
                     return;
                 }
                 Assert.Null(exception);
@@ -91,10 +86,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadConfiguration,
+                var conf = JobRunner.RunOk<RSLoggerReadConfResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadConfiguration,
                     new RSLoggerReadConfRequestData { ReadFwVerRequested = true, ReadRTCRequested = true });
-                Assert.Null(exception);
-                var conf = (RSLoggerReadConfResponseData)response;
                 Assert.Equal(device.Eeprom.Take(0x200), conf.ConfData);
                 Assert.Equal(device.FirmwareVersion, conf.FwVer);
                 AssertClose(device.Clock.Now, conf.RTCResponseData.DtDevice);
@@ -113,11 +106,10 @@ namespace Melvitia.Tests
                 byte[] conf = device.Eeprom.Take(0x200).ToArray();
                 conf[0x110] = (byte)'X';   // description: user area
                 conf[0x101] = 0x99;        // serial number: read-only area
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpWriteConfiguration,
+                var response = JobRunner.RunOk<RSLoggerWriteConfResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpWriteConfiguration,
                     new RSLoggerWriteConfRequestData { ConfData = conf, AllowWriteToReadOnlyArea = allowReadOnly, ReadMeasuredDataRequested = true,
                         DeleteMeasuredDataRequested = true, ClearCounterRequested = true });
-                Assert.Null(exception);
-                Assert.Equal(memory, ((RSLoggerWriteConfResponseData)response).ReadDataMemoryResponseData.Data);
+                Assert.Equal(memory, response.ReadDataMemoryResponseData.Data);
                 Assert.Equal((byte)'X', device.Eeprom[0x110]);
                 Assert.Equal(allowReadOnly ? 0x99 : 0x34, device.Eeprom[0x101]);
                 Assert.All(device.Eeprom.Skip(0x200), b => Assert.Equal(0xFF, b));
@@ -133,9 +125,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadDataMemory, null);
-                Assert.Null(exception);
-                var data = (RSLoggerReadDataMemoryResponseData)response;
+                var data = JobRunner.RunOk<RSLoggerReadDataMemoryResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadDataMemory, null);
                 Assert.Equal(device.Eeprom.Skip(0x200).Take(3 * 256), data.Data);
                 Assert.Equal(device.Eeprom.Take(0x200), data.ReadConfData.ConfData);
             }
@@ -151,9 +141,8 @@ namespace Melvitia.Tests
             {
                 var device = (RSLoggerDevice)standIn.Device;
                 DateTime before = device.Clock.Now, start = DateTime.Now, time = new DateTime(2027, 2, 28, 23, 59, 30);
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpWriteRTC,
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpWriteRTC,
                     new RSLoggerWriteRTCRequestData { WhatToWrite = what, DtDevice = time, DtCommService = start, StartDelayMinute = 0x30, StartDelayHour = 0x12, StartDelayDayOfMonth = 0x05 });
-                Assert.Null(exception);
                 bool clock = what != RSLoggerWriteRTCWhatToWriteEnum.StartDelay, delay = what != RSLoggerWriteRTCWhatToWriteEnum.Clock;
                 AssertClose(clock ? time + (DateTime.Now - start) : before + (DateTime.Now - start), device.Clock.Now);
                 Assert.Equal(delay ? new byte[] { 0x30, 0x12, 0x05 } : new byte[3], device.StartLag);
@@ -167,8 +156,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpEraseDataMemory, null);
-                Assert.Null(exception);
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpEraseDataMemory, null);
                 Assert.All(device.Eeprom.Skip(0x200), b => Assert.Equal(0xFF, b));
                 Assert.Equal(0, device.RecordPointer);
                 Assert.Equal(1, device.Resets);
@@ -183,9 +171,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadCurrentDevStates, null);
-                Assert.Null(exception);
-                var states = (RSLoggerReadCurrentDevStatesResponseData)response;
+                var states = JobRunner.RunOk<RSLoggerReadCurrentDevStatesResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadCurrentDevStates, null);
                 Assert.Equal(device.RecordPointer, states.RecordPointer);
                 Assert.Equal(device.FirmwareVersion, states.FwVer);
                 Assert.Equal(SN, states.PingResponseData.SerialNumber);
@@ -198,10 +184,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadCurrentMeasuredData,
+                var measured = JobRunner.RunOk<RSLoggerReadCurrentMeasuredDataResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpReadCurrentMeasuredData,
                     new RSLoggerReadCurrentMeasuredDataRequestData { MinMaxRequestedForChannels = RSLoggerChannelsEnum.Channel1 | RSLoggerChannelsEnum.Channel3 });
-                Assert.Null(exception);
-                var measured = (RSLoggerReadCurrentMeasuredDataResponseData)response;
                 Assert.Equal(device.Adc, measured.Adc);
                 Assert.Equal(new[] { RSLoggerChannelsEnum.Channel1, RSLoggerChannelsEnum.Channel3 }, measured.Maxs.Keys.OrderBy(c => c));
                 Assert.Equal(device.Maxs[3], measured.Maxs[RSLoggerChannelsEnum.Channel3].Value);
@@ -218,9 +202,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpClearCounterAndMinMaxValues,
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpClearCounterAndMinMaxValues,
                     new RSLoggerClearCounterMinMaxAlarmIndicationRequestData { WhatToClear = what });
-                Assert.Null(exception);
                 Assert.Equal(counterClears, device.CounterClears);
                 Assert.Equal(alarmClears, device.AlarmClears);
                 Assert.Equal(counterClears == 1, device.Maxs[1] == device.CurrentValues[1]);
@@ -233,9 +216,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
                 var device = (RSLoggerDevice)standIn.Device;
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpRSLoggerSetBaterryExchange,
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpRSLoggerSetBaterryExchange,
                     new RSLoggerSetBaterryExchangeRequestData());
-                Assert.Null(exception);
                 DateTime today = DateTime.Now;
                 Assert.Equal(new[] { today.Day, today.Month, today.Year / 100, today.Year % 100 }.Select(Numerics.IntToBcd), device.Eeprom.Skip(0x108).Take(4));
                 Assert.Equal(0xB6, device.Eeprom[0x012]);
@@ -248,8 +230,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
             {
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpRSLoggerReset, null);
-                Assert.Null(exception);
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceRS485Logger, standIn), OpType.OpRSLoggerReset, null);
                 Assert.Equal(1, ((RSLoggerDevice)standIn.Device).ClockRestarts);
             }
         }
@@ -261,9 +242,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpPing, null);
-                Assert.Null(exception);
-                var ping = (CommeterPingResponseData)response;
+                var ping = JobRunner.RunOk<CommeterPingResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpPing, null);
                 Assert.Equal(SN, ping.SerialNumber);
                 Assert.Equal("Commeter C4141", ping.DeviceDescription);
                 Assert.Equal(4, ping.Kind);
@@ -276,8 +255,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 ((CommeterDevice)standIn.Device).Eeprom[0x1FF4] = 0xFF;
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpPing, null);
-                Assert.Equal(DevCommErrorEnum.WrongRecordType, Error(exception));
+                Assert.Equal(DevCommErrorEnum.WrongRecordType, JobRunner.RunError(Ident(DevType.DeviceCommeter, standIn), OpType.OpPing, null));
             }
         }
 
@@ -291,7 +269,7 @@ namespace Melvitia.Tests
                 var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn, identSn), OpType.OpReadRTC, null);
                 if (identSn != SN)
                 {
-                    Assert.Equal(DevCommErrorEnum.SnMismatch, Error(exception));
+                    Assert.Equal(DevCommErrorEnum.SnMismatch, JobRunner.Error(exception));
                     return;
                 }
                 Assert.Null(exception);
@@ -305,9 +283,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 DateTime start = DateTime.Now, time = new DateTime(2027, 12, 31, 23, 59, 58);
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpWriteRTC,
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpWriteRTC,
                     new CommeterWriteRTCRequestData { DtDevice = time, DtCommService = start });
-                Assert.Null(exception);
                 AssertClose(time + (DateTime.Now - start), ((CommeterDevice)standIn.Device).Clock.Now);
             }
         }
@@ -318,10 +295,8 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 var device = (CommeterDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadConfiguration,
+                var conf = JobRunner.RunOk<CommeterReadConfResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadConfiguration,
                     new CommeterReadConfRequestData { ReadRTCRequested = true });
-                Assert.Null(exception);
-                var conf = (CommeterReadConfResponseData)response;
                 Assert.Equal(device.Eeprom.Skip(CommeterDevice.CONF_ADDRESS).Take(256), conf.ConfData);
                 Assert.Equal(device.FirmwareVersion, conf.FwVer);
                 AssertClose(device.Clock.Now, conf.RTCResponseData.DtDevice);
@@ -339,10 +314,9 @@ namespace Melvitia.Tests
                 for (int line = device.UsedLines; line < usedLines; line++)
                     Array.Fill(device.Eeprom, (byte)line, CommeterDevice.LineAddress(line), 16);
                 device.UsedLines = usedLines;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadDataMemory, null);
-                Assert.Null(exception);
+                var data = JobRunner.RunOk<CommeterReadDataMemoryResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadDataMemory, null);
                 byte[] expected = Enumerable.Range(0, usedLines).SelectMany(line => device.Eeprom.Skip(CommeterDevice.LineAddress(line)).Take(16)).ToArray();
-                Assert.Equal(expected, ((CommeterReadDataMemoryResponseData)response).Data);
+                Assert.Equal(expected, data.Data);
             }
         }
 
@@ -352,8 +326,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 var device = (CommeterDevice)standIn.Device;
-                var (_, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpEraseDataMemory, null);
-                Assert.Null(exception);
+                JobRunner.RunOk<OpResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpEraseDataMemory, null);
                 Assert.All(device.Eeprom.Take(CommeterDevice.CONF_ADDRESS), b => Assert.Equal(0xFF, b));
                 Assert.Equal(0x1F, device.Eeprom[0x1FF4]);
                 var (response, _) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadDataMemory, null);
@@ -371,10 +344,9 @@ namespace Melvitia.Tests
                 byte[] conf = device.Eeprom.Skip(CommeterDevice.CONF_ADDRESS).Take(256).ToArray();
                 conf[0x02] = 0x12;   // record interval
                 conf[0xD0] = (byte)'X';   // description: read only
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpWriteConfiguration,
+                var response = JobRunner.RunOk<CommeterWriteConfResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpWriteConfiguration,
                     new CommeterWriteConfRequestData { ConfData = conf, ReadMeasuredDataRequested = true, DeleteMeasuredDataRequested = true });
-                Assert.Null(exception);
-                Assert.Equal(memory, ((CommeterWriteConfResponseData)response).ReadDataMemoryResponseData.Data);
+                Assert.Equal(memory, response.ReadDataMemoryResponseData.Data);
                 Assert.Equal(0x12, device.Eeprom[0x1F02]);
                 Assert.Equal((byte)'C', device.Eeprom[0x1FD0]);
                 Assert.Equal(0, device.UsedLines);
@@ -387,9 +359,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceCommeter))
             {
                 var device = (CommeterDevice)standIn.Device;
-                var (response, exception) = JobRunner.Run(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadCurrentDevStates, null);
-                Assert.Null(exception);
-                var states = (CommeterReadCurrentDevStatesResponseData)response;
+                var states = JobRunner.RunOk<CommeterReadCurrentDevStatesResponseData>(Ident(DevType.DeviceCommeter, standIn), OpType.OpReadCurrentDevStates, null);
                 Assert.Equal(Melvitia.Configuration.Types.Commeter.RecordTypeCommeterEnum.Dn, states.RecordType);
                 Assert.Equal(device.UsedLines * 1000 / CommeterDevice.DATA_LINES / 10f, states.MemOccupacy, 3);
                 Assert.Equal(device.FirmwareVersion, states.FwVer);
@@ -403,11 +373,6 @@ namespace Melvitia.Tests
     /// </summary>
     public class StandInAutodetectTests
     {
-        private static DevCommErrorEnum Error(Exception exception)
-        {
-            return Assert.IsType<DevCommException>(exception).Error;
-        }
-
 
         [Theory]
         [InlineData(DevType.DeviceRS485Logger)]
@@ -434,9 +399,8 @@ namespace Melvitia.Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var (_, exception) = JobRunner.Run(new DeviceIdent(DevType.DeviceUnknown, new ConnectionIdentTCPIP("127.0.0.1", port)),
-                OpType.OpAutodetectPing, new AutodetectPingRequestData { OrderAndLimitList = new List<DevType> { DevType.DeviceCommeter } });
-            Assert.Equal(DevCommErrorEnum.UNKNOWN_CONNECTION_OR_DEVICE, Error(exception));
+            Assert.Equal(DevCommErrorEnum.UNKNOWN_CONNECTION_OR_DEVICE, JobRunner.RunError(new DeviceIdent(DevType.DeviceUnknown, new ConnectionIdentTCPIP("127.0.0.1", port)),
+                OpType.OpAutodetectPing, new AutodetectPingRequestData { OrderAndLimitList = new List<DevType> { DevType.DeviceCommeter } }));
         }
     }
 }

@@ -34,13 +34,6 @@ namespace Melvitia.Tests
             return Activator.CreateInstance(typeof(OpRequestData).Assembly.GetType($"Melvitia.CommService.Common.OperationThreads.{family}.{family}{name}"));
         }
 
-        private static dynamic RunOk(DeviceIdent devIdent, OpType opType, OpRequestData request)
-        {
-            var (response, exception) = JobRunner.Run(devIdent, opType, request);
-            Assert.Null(exception);
-            return response;
-        }
-
         [Theory]
         [InlineData(DevType.DeviceSgxSensor)]
         [InlineData(DevType.DeviceLoraSensor)]
@@ -49,7 +42,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(devType, SN))
             {
                 var device = (SensorDevice)standIn.Device;
-                dynamic ping = RunOk(Sensor(devType, standIn), OpType.OpPing, null);
+                dynamic ping = JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpPing, null);
                 Assert.Equal(SN, (int)ping.SerialNumber);
                 Assert.Equal(device.Firmware, (byte[])ping.FW);
                 Assert.Equal(device.NB, (byte[])ping.NB);
@@ -68,8 +61,8 @@ namespace Melvitia.Tests
                 var device = (SensorDevice)standIn.Device;
                 dynamic request = Request(devType, "ReadConfRequestData");
                 request.ReadDeviceInfoData = true;
-                dynamic conf = RunOk(Sensor(devType, standIn), OpType.OpReadConfiguration, request);
-                Assert.Equal(device.Read(SensorDevice.ADDRESS_CONF_FACTORY, 256).Concat(device.Read(SensorDevice.ADDRESS_CONF, 256)), (byte[])conf.ConfData);
+                dynamic conf = JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpReadConfiguration, request);
+                Assert.Equal(device.Memory.Read(SensorDevice.ADDRESS_CONF_FACTORY, 256).Concat(device.Memory.Read(SensorDevice.ADDRESS_CONF, 256)), (byte[])conf.ConfData);
                 Assert.Equal(device.NConf, (byte)conf.NConf);
                 Assert.Equal(device.Firmware.Concat(new[] { device.HwId, device.SwApi }), (byte[])conf.Application);
                 byte[] expectedInfo = device.Firmware.Concat(new[] { device.HwId, device.SwApi, device.Scom, device.NConf, device.BattP, device.CustId })
@@ -86,13 +79,13 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(devType, SN))
             {
                 var device = (SensorDevice)standIn.Device;
-                byte[] lastBytes = device.Read(SensorDevice.ADDRESS_CONF + 240, 16);
+                byte[] lastBytes = device.Memory.Read(SensorDevice.ADDRESS_CONF + 240, 16);
                 dynamic write = Request(devType, "WriteConfRequestData");
                 write.ConfData = Enumerable.Range(0, 512).Select(i => (byte)(i * 3 + 1)).ToArray();
-                RunOk(Sensor(devType, standIn), OpType.OpWriteConfiguration, write);
+                JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpWriteConfiguration, write);
                 Assert.Equal(1, device.Resets);
 
-                dynamic conf = RunOk(Sensor(devType, standIn), OpType.OpReadConfiguration, Request(devType, "ReadConfRequestData"));
+                dynamic conf = JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpReadConfiguration, Request(devType, "ReadConfRequestData"));
                 Assert.Equal(((byte[])write.ConfData).Skip(256).Take(240).Concat(lastBytes), ((byte[])conf.ConfData).Skip(256));
                 Assert.Null(conf.DeviceInfoData);
             }
@@ -109,10 +102,10 @@ namespace Melvitia.Tests
                 dynamic request = Request(devType, "EnterServiceModeRequestData");
                 Type modeType = ((object)request).GetType().GetProperty("Mode").PropertyType;
                 request.Mode = (dynamic)Enum.ToObject(modeType, 2);
-                RunOk(Sensor(devType, standIn), OpType.OpSgxSensorEnterService, request);
+                JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpSgxSensorEnterService, request);
                 Assert.Equal(3, device.ServiceMode);
 
-                RunOk(Sensor(devType, standIn), OpType.OpSgxSensorReset, null);
+                JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpSgxSensorReset, null);
                 Assert.Equal(1, device.Resets);
                 Assert.Equal(0, device.ServiceMode);
             }
@@ -129,13 +122,13 @@ namespace Melvitia.Tests
                 dynamic write = Request(devType, "ServiceWriteRequestData");
                 write.Address = 0x00020010u;
                 write.Data = new byte[] { 0x11, 0x00, 0x22, 0x33 };
-                RunOk(Sensor(devType, standIn), OpType.OpSgxSensorServiceWrite, write);
-                Assert.Equal((byte[])write.Data, device.Read(0x00020010, 4));
+                JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpSgxSensorServiceWrite, write);
+                Assert.Equal((byte[])write.Data, device.Memory.Read(0x00020010, 4));
 
                 dynamic read = Request(devType, "ServiceReadRequestData");
                 read.Address = 0x00020000u;
-                dynamic response = RunOk(Sensor(devType, standIn), OpType.OpSgxSensorServiceRead, read);
-                Assert.Equal(device.Read(0x00020000, 256), (byte[])response.Data);
+                dynamic response = JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), OpType.OpSgxSensorServiceRead, read);
+                Assert.Equal(device.Memory.Read(0x00020000, 256), (byte[])response.Data);
                 Assert.Equal((byte[])write.Data, ((byte[])response.Data).Skip(16).Take(4));
             }
         }
@@ -150,7 +143,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(devType, SN))
             {
                 var device = (SensorDevice)standIn.Device;
-                dynamic response = RunOk(Sensor(devType, standIn), opType, null);
+                dynamic response = JobRunner.RunOk<OpResponseData>(Sensor(devType, standIn), opType, null);
                 Assert.Equal(opType == OpType.OpReadRawData ? device.RawData : device.MeasuredData, (byte[])response.Data);
             }
         }
@@ -166,8 +159,7 @@ namespace Melvitia.Tests
                 if (standIn.Device is WebSensor2Device ws2)
                     ws2.SecureCommRequested = false;
                 DeviceIdent devIdent = devType == DevType.DeviceWS2 ? WS2(standIn, SN + 1) : Sensor(devType, standIn, SN + 1);
-                var (_, exception) = JobRunner.Run(devIdent, OpType.OpReadCurrentMeasuredData, null);
-                Assert.Equal(DevCommErrorEnum.DeviceSerialNumberMissmatch, Assert.IsType<DevCommException>(exception).Error);
+                Assert.Equal(DevCommErrorEnum.DeviceSerialNumberMissmatch, JobRunner.RunError(devIdent, OpType.OpReadCurrentMeasuredData, null));
             }
         }
 
@@ -194,7 +186,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = JobRunner.StartStandIn(DevType.DeviceWS2, SN))
             {
                 var device = (WebSensor2Device)standIn.Device;
-                var ping = (WebSensor2PingResponseData)RunOk(WS2(standIn), OpType.OpPing, null);
+                var ping = JobRunner.RunOk<WebSensor2PingResponseData>(WS2(standIn), OpType.OpPing, null);
                 Assert.Equal(SN, ping.SerialNumber);
                 Assert.Equal(device.Firmware, ping.FW);
                 Assert.Equal(device.NB, ping.NB.ToArray());
@@ -218,7 +210,7 @@ namespace Melvitia.Tests
                     Assert.Equal(new byte[] { WebSensor2Device.LOG_USER_APOP, 4 }, new[] { login.LogUser, login.UserR });
                 }
                 else
-                    Assert.Equal(DevCommErrorEnum.CommunicationSecurityLoginNotApprovedByDevice, Assert.IsType<DevCommException>(exception).Error);
+                    Assert.Equal(DevCommErrorEnum.CommunicationSecurityLoginNotApprovedByDevice, JobRunner.Error(exception));
                 Assert.Equal(accepted ? 1 : 0, ((WebSensor2Device)standIn.Device).Logins);
             }
         }
@@ -232,7 +224,7 @@ namespace Melvitia.Tests
             {
                 var device = (WebSensor2Device)standIn.Device;
                 device.SecureCommRequested = false;
-                var data = (WebSensor2ReadCurrentMeasuredDataResponseData)RunOk(WS2(standIn), OpType.OpReadCurrentMeasuredData,
+                var data = JobRunner.RunOk<WebSensor2ReadCurrentMeasuredDataResponseData>(WS2(standIn), OpType.OpReadCurrentMeasuredData,
                     new WebSensor2ReadCurrentMeasuredDataRequestData { BasicVariantRequested = basic });
                 Assert.Equal(basic ? device.MeasuredData.Take(0x74) : device.MeasuredData, data.Data);
                 Assert.Equal(basic, data.BasicVariant);
@@ -244,7 +236,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = StartWS2WithOperator())
             {
-                var states = (WebSensor2ReadCurrentDevStatesResponseData)RunOk(WS2(standIn), OpType.OpReadCurrentDevStates,
+                var states = JobRunner.RunOk<WebSensor2ReadCurrentDevStatesResponseData>(WS2(standIn), OpType.OpReadCurrentDevStates,
                     new WebSensor2RequestData { SecureCommCredentials = Credentials("s3cret") });
                 Assert.Equal(((WebSensor2Device)standIn.Device).DevStates, states.Data);
                 Assert.Equal(SN, states.PingResponseData.SerialNumber);
@@ -257,7 +249,7 @@ namespace Melvitia.Tests
             using (StandIn standIn = StartWS2WithOperator())
             {
                 var device = (WebSensor2Device)standIn.Device;
-                var conf = (WebSensor2ReadConfResponseData)RunOk(WS2(standIn), OpType.OpReadConfiguration,
+                var conf = JobRunner.RunOk<WebSensor2ReadConfResponseData>(WS2(standIn), OpType.OpReadConfiguration,
                     new WebSensor2ReadConfRequestData { SectionsMask = WebS2ConfSectionsEnum.All, SecureCommCredentials = Credentials("s3cret") });
                 Assert.Equal(device.ConfMemory, conf.ConfData);
                 Assert.Equal(device.NConf, conf.NConf);

@@ -3,9 +3,6 @@ using System;
 using System.Collections.Generic;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
-using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
-using Melvitia.Utils.ConvertUtils;
-using MultiloggerConsts = Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.MultiloggerProtocol.Consts;
 
 namespace DeviceStandIn
 {
@@ -18,9 +15,6 @@ namespace DeviceStandIn
   /// </summary>
   public abstract class BeltevoDevice : Device
   {
-    public const int DATA_PAGE_LENGTH = 4096;
-    public const int RECORD_LENGTH = 16;
-
     readonly BeltevoProtocolsWithPNPacketBuilder packetBuilder = new BeltevoProtocolsWithPNPacketBuilder();
     readonly List<byte> frame = new List<byte>();
 
@@ -99,92 +93,6 @@ namespace DeviceStandIn
     protected static uint Address(byte[] subAddress)
     {
       return (uint)(subAddress[0] << 24 | subAddress[1] << 16 | subAddress[2] << 8 | subAddress[3]);
-    }
-
-    /// <summary>
-    /// Serial number as 4 BCD bytes, highest digits first.
-    /// </summary>
-    protected static byte[] SerialNumberBcd(int serialNumber)
-    {
-      var bcd = new byte[4];
-      for (int i = 3; i >= 0; i--, serialNumber /= 100)
-        bcd[i] = Numerics.IntToBcd(serialNumber % 100);
-      return bcd;
-    }
-
-    /// <summary>
-    /// Time as WriteRTCHelper writes it: BCD second, minute, hour, day, day of week, month, year - 2000.
-    /// </summary>
-    protected static void RtcBcd(DateTime time, byte[] data)
-    {
-      data[0] = Numerics.IntToBcd(time.Second);
-      data[1] = Numerics.IntToBcd(time.Minute);
-      data[2] = Numerics.IntToBcd(time.Hour);
-      data[3] = Numerics.IntToBcd(time.Day);
-      data[4] = Numerics.IntToBcd((int)time.DayOfWeek);
-      data[5] = Numerics.IntToBcd(time.Month);
-      data[6] = Numerics.IntToBcd(time.Year % 100);
-    }
-
-    protected static DateTime RtcTime(byte[] data)
-    {
-      return new DateTime(2000 + Numerics.BcdToInt(data[6]), Numerics.BcdToInt(data[5]), Numerics.BcdToInt(data[3]),
-        Numerics.BcdToInt(data[2]), Numerics.BcdToInt(data[1]), Numerics.BcdToInt(data[0]));
-    }
-
-    /// <summary>
-    /// Writes count data records into the data flash pages from address 0 (page ids from firstPageId);
-    /// returns the record pointer (address of the next record).
-    /// Page: 0-1 page id (little-endian), 2-3 DATAFLASH_EXTENDED_HEADER_MARK (the same in both loggers),
-    /// then records of RECORD_LENGTH bytes: seconds since 2000-01-01 (big-endian), 6 channels of 2 bytes (big-endian).
-    /// </summary>
-    protected static uint WriteRecords(SparseMemory memory, ushort firstPageId, DateTime start, int count)
-    {
-      const int perPage = (DATA_PAGE_LENGTH - 4) / RECORD_LENGTH;
-      uint pointer = 0;
-      for (int r = 0; r < count; r++)
-      {
-        uint page = (uint)(r / perPage) * DATA_PAGE_LENGTH;
-        if (r % perPage == 0)
-        {
-          ushort id = (ushort)(firstPageId + r / perPage);
-          byte[] mark = MultiloggerConsts.DATAFLASH_EXTENDED_HEADER_MARK;
-          memory.Write(page, new byte[] { (byte)id, (byte)(id >> 8), mark[0], mark[1] });
-        }
-        var record = new byte[RECORD_LENGTH];
-        uint seconds = (uint)(start.AddMinutes(r) - new DateTime(2000, 1, 1)).TotalSeconds;
-        record[0] = (byte)(seconds >> 24);
-        record[1] = (byte)(seconds >> 16);
-        record[2] = (byte)(seconds >> 8);
-        record[3] = (byte)seconds;
-        for (int c = 0; c < 6; c++)
-        {
-          record[4 + 2 * c] = (byte)(r >> 8);
-          record[5 + 2 * c] = (byte)(r + c);
-        }
-        pointer = page + 4 + (uint)(r % perPage) * RECORD_LENGTH;
-        memory.Write(pointer, record);
-        pointer += RECORD_LENGTH;
-      }
-      return pointer;
-    }
-
-    /// <summary>
-    /// SetupAct register after the SetupAct command (0x1C) with pConf: 0 keeps the device for the PC
-    /// (EditConfFromPCInProgressAndInformPC), 6 prepares it for reading/erasing (FlashEraseInProgressAndInformPC),
-    /// any other value (1, 7, 2) ends the keeping.
-    /// </summary>
-    protected static SetupActEnum SetupActAfter(byte pConf)
-    {
-      switch (pConf)
-      {
-        case 0:
-          return SetupActEnum.EditConfFromPCInProgressAndInformPC;
-        case 6:
-          return SetupActEnum.FlashEraseInProgressAndInformPC;
-        default:
-          return SetupActEnum.Normal;
-      }
     }
   }
 

@@ -49,8 +49,7 @@ namespace DeviceStandIn
       RSLoggerDevice.SetText(Eeprom, CONF_ADDRESS + 0xD0, 16, "Commeter C4141");
       Array.Clear(Eeprom, CONF_ADDRESS + 0xE0, 0x10);
       Eeprom[CONF_ADDRESS + 0xEE] = 0x04;                                     // device type
-      Numerics.IntToBcd(serialNumber, Eeprom, CONF_ADDRESS + 0xF0, 4);
-      Array.Reverse(Eeprom, CONF_ADDRESS + 0xF0, 4);                          // highest digits first
+      SerialNumberBcd(serialNumber).CopyTo(Eeprom, CONF_ADDRESS + 0xF0);      // BCD serial number, highest digits first
       Eeprom[CONF_ADDRESS + 0xF4] = 0x1F;
       FirmwareVersion = 0x23;
 

@@ -12,28 +12,27 @@ namespace DeviceStandIn
   /// Read 0x13: data[0] pages of 256 bytes (record pointer 7 bytes, RTC 16 bytes, DigiSond 256 bytes without data);
   /// write 0x14. A configuration write is applied (NConf + 1) by the reset 0x06 or the erase 0x1A.
   /// </summary>
-  public class MultiloggerDevice : BeltevoDevice
+  public class MultiloggerDevice : LoggerDevice
   {
     public const uint RECORD_POINTER = 0x82000000;
-    public const uint RTC = 0x82000100;
     public const uint CONF = 0x81000000;
     public const uint DATA_FLASH_LENGTH = 4 * 1024 * 1024;
     public const int CHANNELS = 16;
 
-    readonly Random random;
-    byte[] nb = new byte[8];
-    bool confWritten;
-
     public MultiloggerDevice(int serialNumber)
-      : base(serialNumber)
+      : base(serialNumber, DATA_FLASH_LENGTH)
     {
-      random = new Random(serialNumber);
+      Firmware = new byte[] { 0x03, 0x12 };
+      HwId = 0x21;
+      SwApi = 0x05;
+      NConf = 0x10;
+      RtcOffset = TimeSpan.FromHours(-3);
       for (int i = 0; i < 256 * 256; i++)
         Memory.Write(CONF + (uint)i, new[] { (byte)(i / 256 * 7 + i) });
       for (uint input = 0; input < 4; input++)
         for (int i = 0; i < 256; i++)
           Memory.Write(0x8C000000 + (input << 8) + (uint)i, new[] { (byte)(input * 0x40 + i) });
-      RecordPointer = WriteRecords(Memory, FirstPageId, new DateTime(2026, 1, 1), 600);
+      RecordPointer = WriteRecords(new DateTime(2026, 1, 1), 600);
       for (int i = 0; i < Measured.Length; i++)
         Measured[i] = (byte)(i + 1);
       for (int c = 0; c < CHANNELS; c++)
@@ -49,30 +48,6 @@ namespace DeviceStandIn
       for (int i = 0; i < Info.Length; i++)
         Info[i] = (byte)(0x40 + i);
     }
-
-    public SparseMemory Memory { get; } = new SparseMemory();
-
-    public byte[] Firmware { get; set; } = { 0x03, 0x12 };
-
-    public byte HwId { get; set; } = 0x21;
-
-    public byte SwApi { get; set; } = 0x05;
-
-    public byte NConf { get; set; } = 0x10;
-
-    /// <summary>
-    /// SetupAct register (WhatSetupActSays of the ping).
-    /// </summary>
-    public SetupActEnum SetupAct { get; set; }
-
-    /// <summary>
-    /// RTC = local time + RtcOffset.
-    /// </summary>
-    public TimeSpan RtcOffset { get; set; } = TimeSpan.FromHours(-3);
-
-    public uint RecordPointer { get; set; }
-
-    public ushort FirstPageId { get; set; } = 1;
 
     /// <summary>
     /// CMD_DAT answer (213 bytes): 0 state, 2 pgm, 3 ee, 4 prog serial number, 6-13 counter,
@@ -96,8 +71,6 @@ namespace DeviceStandIn
 
     public byte[] HardwareKey { get; } = { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 };
 
-    public byte ServiceMode { get; private set; }
-
     public byte[] SupplyRegisters { get; private set; } = new byte[2];
 
     public int Resets { get; private set; }
@@ -109,13 +82,13 @@ namespace DeviceStandIn
 
     public uint DeactAlarmsPin { get; private set; }
 
-    protected override byte[] Handle(byte sender, byte secondByte, byte command, byte[] subAddress, byte[] data)
+    protected override byte[] HandleLogger(byte command, byte[] subAddress, byte[] data)
     {
       uint address = Address(subAddress);
       switch (command)
       {
         case 0x01:
-          random.NextBytes(nb);
+          NewNB();
           var ping = new byte[56];
           Array.Copy(SerialNumberBcd(SerialNumber), ping, 4);
           Array.Copy(Firmware, 0, ping, 4, 2);
@@ -123,14 +96,8 @@ namespace DeviceStandIn
           ping[7] = SwApi;
           ping[8] = NConf;
           ping[9] = (byte)SetupAct;
-          Array.Copy(nb, 0, ping, 10, 8);
+          Array.Copy(NB, 0, ping, 10, 8);
           return ping;
-        case 0x04:
-          for (int i = 0; i < 8; i++)
-            if (data.Length != 9 || data[i] != (nb[i] ^ 0xA3))
-              throw new DeviceError(0xBC);
-          ServiceMode = data[8];
-          return new byte[0];
         case 0x06:
           ApplyConfiguration();
           ServiceMode = 0;
@@ -148,7 +115,7 @@ namespace DeviceStandIn
           if (address == RTC)
           {
             var rtc = new byte[16];
-            RtcBcd(DateTime.Now + RtcOffset, rtc);
+            BcdClock.Registers(DateTime.Now + RtcOffset).CopyTo(rtc, 0);
             return rtc;
           }
           if (subAddress[0] == (byte)BeltevoProtocolCmdCode.CMD_EE)
@@ -156,28 +123,10 @@ namespace DeviceStandIn
           if (data.Length != 1)
             throw new DeviceError(0x83);
           return Memory.Read(address, data[0] * 256);
-        case 0x14:
-          if (address == RTC)
-            RtcOffset = RtcTime(data) - DateTime.Now;
-          else
-          {
-            Memory.Write(address, data);
-            confWritten |= subAddress[0] == 0x81;
-          }
-          return new byte[0];
         case 0x19:
           DeactAlarmsSwitch = subAddress[3];
           DeactAlarmsPin = Address(data);
           DevStates[0] = 0;
-          return new byte[0];
-        case 0x1A:
-          Memory.Erase(0, DATA_FLASH_LENGTH);
-          RecordPointer = 0;
-          FirstPageId = 0;
-          ApplyConfiguration();
-          return new byte[0];
-        case 0x1C:
-          SetupAct = SetupActAfter(data[0]);
           return new byte[0];
         case 0x1D:
           for (int i = 6; i < 14; i++)
@@ -200,17 +149,6 @@ namespace DeviceStandIn
         default:
           throw new DeviceError(0x81);
       }
-    }
-
-    /// <summary>
-    /// Leaves the setup-act keeping; a configuration written since the last reset becomes the next NConf.
-    /// </summary>
-    void ApplyConfiguration()
-    {
-      SetupAct = SetupActEnum.Normal;
-      if (confWritten)
-        NConf++;
-      confWritten = false;
     }
   }
 }

@@ -48,8 +48,7 @@ namespace DeviceStandIn
       }
       for (int i = 0; i < 4; i++)
         Eeprom[0x0FC + i] = 0xFF;                             // company code not set
-      Numerics.IntToBcd(serialNumber, Eeprom, 0x100, 4);
-      Array.Reverse(Eeprom, 0x100, 4);                        // highest digits first
+      SerialNumberBcd(serialNumber).CopyTo(Eeprom, 0x100);    // BCD serial number, highest digits first
       new byte[] { 0x15, 0x06, 0x20, 0x25 }.CopyTo(Eeprom, 0x104);
       new byte[] { 0x15, 0x06, 0x20, 0x25 }.CopyTo(Eeprom, 0x108);
       SetText(Eeprom, 0x110, 32, "RS logger stand-in");
@@ -226,8 +225,7 @@ namespace DeviceStandIn
 
     internal static void SetUInt32(byte[] image, int index, uint value)
     {
-      for (int i = 0; i < 4; i++)
-        image[index + i] = (byte)(value >> (24 - 8 * i));
+      value.GetBytesBigEndian().CopyTo(image, index);
     }
 
     /// <summary>Text field padded with 0xFF.</summary>
@@ -286,8 +284,24 @@ namespace DeviceStandIn
 
     public byte[] GetRegisters()
     {
-      DateTime t = Now;
+      return Registers(Now);
+    }
+
+    /// <summary>
+    /// The registers 0..6 of a time.
+    /// </summary>
+    public static byte[] Registers(DateTime t)
+    {
       return new[] { t.Second, t.Minute, t.Hour, t.Day, (int)t.DayOfWeek, t.Month, t.Year % 100 }.Select(Numerics.IntToBcd).ToArray();
+    }
+
+    /// <summary>
+    /// The time of the registers 0..6.
+    /// </summary>
+    public static DateTime Time(byte[] registers)
+    {
+      return new DateTime(2000 + Numerics.BcdToInt(registers[6]), Numerics.BcdToInt(registers[5]), Numerics.BcdToInt(registers[3]),
+        Numerics.BcdToInt(registers[2]), Numerics.BcdToInt(registers[1]), Numerics.BcdToInt(registers[0]));
     }
 
     /// <summary>
@@ -304,8 +318,7 @@ namespace DeviceStandIn
     {
       try
       {
-        Set(new DateTime(2000 + Numerics.BcdToInt(registers[6]), Numerics.BcdToInt(registers[5]), Numerics.BcdToInt(registers[3]),
-          Numerics.BcdToInt(registers[2]), Numerics.BcdToInt(registers[1]), Numerics.BcdToInt(registers[0])));
+        Set(Time(registers));
       }
       catch (ArgumentOutOfRangeException)
       {

@@ -1,6 +1,5 @@
 // Device stand-in for the SGX sensor (Beltevo protocol with packet number): a plain stand-in for the hardware
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace DeviceStandIn
@@ -49,9 +48,8 @@ namespace DeviceStandIn
       MeasuredData = Enumerable.Range(0, 30).Select(i => (byte)(0x30 + i)).ToArray();
       RawData = Enumerable.Range(0, 24).Select(i => (byte)(0x60 + i)).ToArray();
       Parameters = Enumerable.Range(0, 12).Select(i => (byte)(0x90 + i)).ToArray();
-      Memory = new Dictionary<uint, byte>();
-      Write(ADDRESS_CONF_FACTORY, Enumerable.Range(0, PAGE_SIZE).Select(i => (byte)i).ToArray());
-      Write(ADDRESS_CONF, Enumerable.Range(0, PAGE_SIZE).Select(i => (byte)(255 - i)).ToArray());
+      Memory.Write(ADDRESS_CONF_FACTORY, Enumerable.Range(0, PAGE_SIZE).Select(i => (byte)i).ToArray());
+      Memory.Write(ADDRESS_CONF, Enumerable.Range(0, PAGE_SIZE).Select(i => (byte)(255 - i)).ToArray());
     }
 
     public byte[] Firmware { get; set; }
@@ -82,10 +80,7 @@ namespace DeviceStandIn
     /// </summary>
     public byte[] Parameters { get; set; }
 
-    /// <summary>
-    /// The memory (bytes never written read 0xFF).
-    /// </summary>
-    public Dictionary<uint, byte> Memory { get; private set; }
+    public SparseMemory Memory { get; } = new SparseMemory();
 
     /// <summary>
     /// Service mode entered last (1-4), 0 after a reset.
@@ -93,17 +88,6 @@ namespace DeviceStandIn
     public int ServiceMode { get; private set; }
 
     public int Resets { get; private set; }
-
-    public byte[] Read(uint address, int count)
-    {
-      return Enumerable.Range(0, count).Select(i => Memory.TryGetValue(address + (uint)i, out byte b) ? b : (byte)0xFF).ToArray();
-    }
-
-    public void Write(uint address, byte[] data)
-    {
-      for (int i = 0; i < data.Length; i++)
-        Memory[address + (uint)i] = data[i];
-    }
 
     protected override byte[] Handle(byte sender, byte secondByte, byte command, byte[] subAddress, byte[] data)
     {
@@ -127,9 +111,9 @@ namespace DeviceStandIn
         case CMD_PARAMETERS:
           return Parameters;
         case CMD_READ:
-          return Read(Address(subAddress), (data.Length > 0 ? data[0] : 1) * PAGE_SIZE);
+          return Memory.Read(Address(subAddress), (data.Length > 0 ? data[0] : 1) * PAGE_SIZE);
         case CMD_WRITE:
-          Write(Address(subAddress), data);
+          Memory.Write(Address(subAddress), data);
           return new byte[0];
         default:
           throw new DeviceError(ERROR_UNKNOWN_COMMAND);
@@ -144,8 +128,7 @@ namespace DeviceStandIn
     {
       random.NextBytes(NB);
       var answer = new byte[21];
-      for (int i = 0, sn = SerialNumber; i < 4; i++, sn /= 100)
-        answer[3 - i] = (byte)((sn % 100 / 10) << 4 | sn % 10);
+      SerialNumberBcd(SerialNumber).CopyTo(answer, 0);
       Array.Copy(NB, 0, answer, 4, 8);
       Array.Copy(Firmware, 0, answer, 12, 2);
       answer[14] = HwId;

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
+using Melvitia.Utils.ConvertUtils;
 
 namespace DeviceStandIn
 {
@@ -26,6 +27,17 @@ namespace DeviceStandIn
     /// Bytes received from the host (a chunk of a stream or one datagram).
     /// </summary>
     public abstract void Receive(byte[] data, Action<byte[]> reply);
+
+    /// <summary>
+    /// Serial number as 4 BCD bytes, highest digits first.
+    /// </summary>
+    protected static byte[] SerialNumberBcd(int serialNumber)
+    {
+      var bcd = new byte[4];
+      for (int i = 3; i >= 0; i--, serialNumber /= 100)
+        bcd[i] = Numerics.IntToBcd(serialNumber % 100);
+      return bcd;
+    }
 
     public static Device Create(DevType devType, int serialNumber)
     {

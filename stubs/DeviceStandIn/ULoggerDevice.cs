@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols;
+using Melvitia.Utils.ConvertUtils;
 
 namespace DeviceStandIn
 {
@@ -12,27 +12,25 @@ namespace DeviceStandIn
   /// Answers the commands of the ULogger op threads from an in-memory image. Memory (sub-address spaces):
   /// 0x81 the processor flash (64 KiB: information memory D, C, B, A at 0x1800..0x19FF, configuration at 0x7600..0x83FF),
   /// 0x82 the RAM (additional data at 0x2400, serial number byte at 0x8003), 0x00 the data flash (512 pages of 4096 bytes,
-  /// records as BeltevoDevice.WriteRecords writes them), 0x8E the service memory; 0x82 00 01 00 is the RTC.
+  /// records as LoggerDevice.WriteRecords writes them), 0x8E the service memory; 0x82 00 01 00 is the RTC.
   /// Read 0x13: data[0] pages of 256 bytes (RTC 8 bytes); write 0x14; erase 0x15 (128 bytes), 0x16 (4096), 0x17 (64 KiB).
   /// With SecureComm every command but the ping (0x01), the login (0x02) and the serial number read answers
   /// 0xBC until a login; each ping draws a new NB and logs out.
   /// </summary>
-  public class ULoggerDevice : BeltevoDevice
+  public class ULoggerDevice : LoggerDevice
   {
-    public const uint RTC = 0x82000100;
     public const uint SERIAL_NUMBER_BYTE = 0x82008000;
     public const uint DATA_FLASH_LENGTH = 512 * 4096;
     public const int CHANNELS = 8;
-    public const byte ACCESS_RIGHTS_ERROR = 0xBC;
-
-    readonly Random random;
-    byte[] nb = new byte[8];
-    bool confWritten;
 
     public ULoggerDevice(int serialNumber)
-      : base(serialNumber)
+      : base(serialNumber, DATA_FLASH_LENGTH)
     {
-      random = new Random(serialNumber);
+      Firmware = new byte[] { 0x04, 0x07 };
+      HwId = 0x31;
+      SwApi = 0x06;
+      NConf = 0x20;
+      RtcOffset = TimeSpan.FromHours(2);
       for (int i = 0x1800; i < 0x1A00; i++)
         Memory.Write(0x81000000 + (uint)i, new[] { (byte)(i * 3) });
       for (int i = 0x7600; i < 0x8400; i++)
@@ -42,7 +40,7 @@ namespace DeviceStandIn
       for (int i = 0; i < 0x10000; i += 16)
         Memory.Write(0x8E1B0000 + (uint)i, new[] { (byte)(i >> 8) });
       Memory.Write(SERIAL_NUMBER_BYTE, SerialNumberBcd(serialNumber));
-      RecordPointer = WriteRecords(Memory, FirstPageId, new DateTime(2026, 2, 1), 700);
+      RecordPointer = WriteRecords(new DateTime(2026, 2, 1), 700);
       for (int c = 0; c < CHANNELS; c++)
       {
         Values[c] = 1000 + c;
@@ -52,30 +50,6 @@ namespace DeviceStandIn
       for (int i = 0; i < RawData.Length; i++)
         RawData[i] = (byte)(0xA0 + i);
     }
-
-    public SparseMemory Memory { get; } = new SparseMemory();
-
-    public byte[] Firmware { get; set; } = { 0x04, 0x07 };
-
-    public byte HwId { get; set; } = 0x31;
-
-    public byte SwApi { get; set; } = 0x06;
-
-    public byte NConf { get; set; } = 0x20;
-
-    /// <summary>
-    /// SetupAct register (WhatSetupActSays of the ping).
-    /// </summary>
-    public SetupActEnum SetupAct { get; set; }
-
-    /// <summary>
-    /// RTC = local time + RtcOffset.
-    /// </summary>
-    public TimeSpan RtcOffset { get; set; } = TimeSpan.FromHours(2);
-
-    public uint RecordPointer { get; set; }
-
-    public ushort FirstPageId { get; set; } = 1;
 
     /// <summary>
     /// Ping answers 56 bytes (the last serial number byte is then read from SERIAL_NUMBER_BYTE + 3).
@@ -122,8 +96,6 @@ namespace DeviceStandIn
 
     public byte[] RawData { get; } = new byte[24];
 
-    public byte ServiceMode { get; private set; }
-
     public bool DevOn { get; private set; } = true;
 
     public int Reboots { get; private set; }
@@ -135,13 +107,18 @@ namespace DeviceStandIn
 
     protected override byte[] Handle(byte sender, byte secondByte, byte command, byte[] subAddress, byte[] data)
     {
-      uint address = Address(subAddress);
-      if (SecureComm && LoggedInUser == null && command != 0x01 && command != 0x02 && !(command == 0x13 && address == SERIAL_NUMBER_BYTE))
+      if (SecureComm && LoggedInUser == null && command != 0x01 && command != 0x02 && !(command == 0x13 && Address(subAddress) == SERIAL_NUMBER_BYTE))
         throw new DeviceError(ACCESS_RIGHTS_ERROR);
+      return base.Handle(sender, secondByte, command, subAddress, data);
+    }
+
+    protected override byte[] HandleLogger(byte command, byte[] subAddress, byte[] data)
+    {
+      uint address = Address(subAddress);
       switch (command)
       {
         case 0x01:
-          random.NextBytes(nb);
+          NewNB();
           LoggedInUser = null;
           var ping = new byte[CompactPing ? 56 : 57];
           Array.Copy(Firmware, 0, ping, 0, 2);
@@ -151,17 +128,11 @@ namespace DeviceStandIn
           ping[10] = HwId;
           ping[11] = (byte)SetupAct;
           ping[12] = (byte)(SecureComm ? 1 : 0);
-          Array.Copy(nb, 0, ping, 13, 8);
+          Array.Copy(NB, 0, ping, 13, 8);
           Array.Copy(SerialNumberBcd(SerialNumber), 0, ping, 53, CompactPing ? 3 : 4);
           return ping;
         case 0x02:
           return new[] { Login(data) };
-        case 0x04:
-          for (int i = 0; i < 8; i++)
-            if (data.Length != 9 || data[i] != (nb[i] ^ 0xA3))
-              throw new DeviceError(ACCESS_RIGHTS_ERROR);
-          ServiceMode = data[8];
-          return new byte[0];
         case 0x06:
           ApplyConfiguration();
           return new byte[0];
@@ -173,21 +144,12 @@ namespace DeviceStandIn
           if (address == RTC)
           {
             var rtc = new byte[8];
-            RtcBcd(DateTime.Now + RtcOffset, rtc);
+            BcdClock.Registers(DateTime.Now + RtcOffset).CopyTo(rtc, 0);
             return rtc;
           }
           if (data.Length != 1)
             throw new DeviceError(0x83);
           return Memory.Read(address, data[0] * 256);
-        case 0x14:
-          if (address == RTC)
-            RtcOffset = RtcTime(data) - DateTime.Now;
-          else
-          {
-            Memory.Write(address, data);
-            confWritten |= subAddress[0] == 0x81;
-          }
-          return new byte[0];
         case 0x15:
           Memory.Erase(address, 128);
           return new byte[0];
@@ -203,15 +165,6 @@ namespace DeviceStandIn
             Alarm1 = 0;
           if ((subAddress[3] & 2) != 0)
             Alarm2 = 0;
-          return new byte[0];
-        case 0x1A:
-          Memory.Erase(0, DATA_FLASH_LENGTH);
-          RecordPointer = 0;
-          FirstPageId = 0;
-          ApplyConfiguration();
-          return new byte[0];
-        case 0x1C:
-          SetupAct = SetupActAfter(data[0]);
           return new byte[0];
         case 0x1D:
           ClearSwitch = subAddress[3];
@@ -255,7 +208,7 @@ namespace DeviceStandIn
     byte Login(byte[] data)
     {
       if (data.Length != 24 || !Users.TryGetValue(Encoding.Default.GetString(data, 0, 16).TrimEnd('\0'), out Tuple<byte, string> user)
-        || !LoginHash(SHA1.HashData(Encoding.Default.GetBytes(user.Item2)), nb).SequenceEqual(data.Skip(16)))
+        || !LoginHash(SHA1.HashData(Encoding.Default.GetBytes(user.Item2)), NB).SequenceEqual(data.Skip(16)))
       {
         LoggedInUser = null;
         throw new DeviceError(ACCESS_RIGHTS_ERROR);
@@ -296,33 +249,14 @@ namespace DeviceStandIn
       for (int c = 0; c < CHANNELS; c++)
       {
         int offset = 16 + c * channelLength;
-        BigEndian((uint)Values[c], data, offset);
-        BigEndian((uint)MinValues[c], data, offset + 4);
-        BigEndian((uint)MaxValues[c], data, offset + 8);
+        ((uint)Values[c]).GetBytesBigEndian().CopyTo(data, offset);
+        ((uint)MinValues[c]).GetBytesBigEndian().CopyTo(data, offset + 4);
+        ((uint)MaxValues[c]).GetBytesBigEndian().CopyTo(data, offset + 8);
         if (!basic)
-          BigEndian(ClearTimes[c], data, offset + 12);
+          ClearTimes[c].GetBytesBigEndian().CopyTo(data, offset + 12);
       }
       data[data.Length - 1] = 99;
       return data;
-    }
-
-    static void BigEndian(uint value, byte[] data, int offset)
-    {
-      data[offset] = (byte)(value >> 24);
-      data[offset + 1] = (byte)(value >> 16);
-      data[offset + 2] = (byte)(value >> 8);
-      data[offset + 3] = (byte)value;
-    }
-
-    /// <summary>
-    /// Leaves the setup-act keeping; a configuration written since the last reset becomes the next NConf.
-    /// </summary>
-    void ApplyConfiguration()
-    {
-      SetupAct = SetupActEnum.Normal;
-      if (confWritten)
-        NConf++;
-      confWritten = false;
     }
   }
 }

@@ -125,8 +125,7 @@ namespace DeviceStandIn
       random.NextBytes(NB);
       loggedIn = false;
       var answer = new byte[87];
-      for (int i = 0, sn = SerialNumber; i < 4; i++, sn /= 100)
-        answer[3 - i] = (byte)((sn % 100 / 10) << 4 | sn % 10);
+      SerialNumberBcd(SerialNumber).CopyTo(answer, 0);
       Array.Copy(Firmware, 0, answer, 4, 2);
       answer[6] = HwId;
       answer[7] = SwApi;
