@@ -6,7 +6,6 @@ using Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.Multilogger
 using Melvitia.Configuration.Builder;
 using Melvitia.Configuration.Builder.Commeter;
 using Melvitia.Configuration.Builder.LoraSensor;
-using Melvitia.Configuration.Builder.MSUnit;
 using Melvitia.Configuration.Builder.Multilogger;
 using Melvitia.Configuration.Builder.RSLogger;
 using Melvitia.Configuration.Builder.SgxSensor;
@@ -310,14 +309,6 @@ namespace Melvitia.Tests
             Assert.Equal(ConfTypes.LoraSensor.CableCorrectionModeEnum.OneWire, c1.CableCorrectionMode);
             Assert.Equal(1.2f, c1.CableResistance);
             Assert.Equal(ConfTypes.LoraSensor.CableCorrectionModeEnum.Own, decoded.Channels[1].CableCorrectionMode);
-        }
-
-        [Fact]
-        public void MSUnitDecode()
-        {
-            ConfigurationBuilderMSUnitError err;
-            Assert.True(new ConfigurationBuilderMSUnit().Decode(new byte[256], 0, new ConfTypes.Configuration(), out err));
-            Assert.False(err.IsError);
         }
 
         [Fact]

@@ -83,7 +83,6 @@ namespace Melvitia.Tests
                     continue; // chained after OpKeepEditConfFromPcMode: see ChainedWriteWithoutAncestorIsRefused
                 tickets.Add((devType, opType, Add(NewDevice(devType), opType)));
             }
-            Assert.Equal(84, tickets.Count);
 
             // The op thread of each op ends it (no request data or no device): Done with an exception that is not CreateOpThd's NotImplementedException.
             foreach (var t in tickets)

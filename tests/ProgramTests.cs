@@ -26,10 +26,13 @@ namespace Melvitia.Tests
             {
                 process.StandardInput.Write(input);
                 process.StandardInput.Close();
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(60000));
+                var output = process.StandardOutput.ReadToEndAsync();
+                bool exited = process.WaitForExit(60000);
+                if (!exited)
+                    process.Kill(true);
+                Assert.True(exited, "the program did not stop within 60 s");
                 exitCode = process.ExitCode;
-                return output;
+                return output.Result;
             }
         }
 

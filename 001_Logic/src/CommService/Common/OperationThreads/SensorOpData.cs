@@ -1,4 +1,3 @@
-using System;
 using Melvitia.Utils.ConvertUtils;
 
 namespace Melvitia.CommService.Common.OperationThreads
@@ -103,12 +102,6 @@ namespace Melvitia.CommService.Common.OperationThreads
         /// Configuration image (512 bytes) as the family's ReadConfResponseData.ConfData gives it; bytes 256-495 are written.
         /// </summary>
         public byte[] ConfData { get; set; }
-
-        public override void Verify()
-        {
-            if (ConfData == null || ConfData.Length < 512)
-                throw new ArgumentException("ConfData must hold 512 bytes.");
-        }
     }
 
     /// <summary>

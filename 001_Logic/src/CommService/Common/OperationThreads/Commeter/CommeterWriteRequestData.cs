@@ -33,14 +33,6 @@ namespace Melvitia.CommService.Common.OperationThreads.Commeter
         public byte[] ConfData { get; set; }
 
         public bool DeleteMeasuredDataRequested { get; set; }
-
-        public override void Verify()
-        {
-            if (ConfData == null || ConfData.Length < 256)
-                throw new ArgumentException("ConfData must hold 256 bytes.");
-            if (WriteToRTCRequested && WriteToRtcData == null)
-                throw new ArgumentException("WriteToRtcData must be set when WriteToRTCRequested.");
-        }
     }
 
     /// <summary>

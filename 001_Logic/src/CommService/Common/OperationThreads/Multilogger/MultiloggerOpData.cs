@@ -90,12 +90,6 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
         public bool ReadDevicePcTime { get; set; }
 
         public bool ReadDeviceInfoData { get; set; }
-
-        public override void Verify()
-        {
-            if (PagesMask == null || PagesMask.Count < 256)
-                throw new ArgumentException("PagesMask must hold 256 pages.");
-        }
     }
 
     public class MultiloggerReadConfResponseData : OpResponseData
@@ -169,13 +163,6 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
         public byte NConf { get; set; }
 
         public MultiloggerReadConfRequestData readConfRequestData;
-
-        public override void Verify()
-        {
-            if (readConfRequestData == null)
-                throw new ArgumentException("readConfRequestData must be set: it is read when the device NConf differs.");
-            readConfRequestData.Verify();
-        }
     }
 
     public class MultiloggerKeepEditConfFromPcModeResponseData : OpResponseData, IOpChainAncestorResponseData
@@ -224,16 +211,6 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
         public byte[] ConfData { get; set; }
 
         public bool DeleteMeasuredDataRequested { get; set; }
-
-        public override void Verify()
-        {
-            if (PagesMask == null || PagesMask.Count < 256)
-                throw new ArgumentException("PagesMask must hold 256 pages.");
-            if (ConfData == null || ConfData.Length < 65536)
-                throw new ArgumentException("ConfData must hold 65536 bytes.");
-            if (WriteToRTCRequested && WriteToRtcData == null)
-                throw new ArgumentException("WriteToRtcData must be set when WriteToRTCRequested.");
-        }
     }
 
     public class MultiloggerWriteConfResponseData : OpResponseData
@@ -257,12 +234,6 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
         /// Channels (up to 16) whose min/max values are cleared when Switch is Switch.
         /// </summary>
         public BitArray ClearMinMaxChannelsMask { get; set; }
-
-        public override void Verify()
-        {
-            if (Switch == MultiloggerClearCounterAndMinMaxSwitchEnum.Switch && (ClearMinMaxChannelsMask == null || ClearMinMaxChannelsMask.Count > 16))
-                throw new ArgumentException("ClearMinMaxChannelsMask must hold at most 16 channels.");
-        }
     }
 
     public class MultiloggerDeactAlarmsRequestData : OpRequestData
@@ -326,11 +297,5 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
         /// EEPROM bytes (16 to 32) written at 0x50; missing bytes of the second 16 are written as 0xFF.
         /// </summary>
         public byte[] Data { get; set; }
-
-        public override void Verify()
-        {
-            if (Data == null || Data.Length < 16)
-                throw new ArgumentException("Data must hold at least 16 bytes.");
-        }
     }
 }

@@ -72,12 +72,6 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
         /// Company code (4 bytes) expected at EEPROM 0x7C..0x7F; null expects an unset code (FF FF FF FF).
         /// </summary>
         public byte[] CompanyCode { get; set; }
-
-        public override void Verify()
-        {
-            if (!SkipCompanyCodeCheck && CompanyCode != null && CompanyCode.Length < 4)
-                throw new ArgumentException("CompanyCode must hold 4 bytes.");
-        }
     }
 
     /// <summary>
@@ -210,15 +204,6 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
         public bool DeleteMeasuredDataRequested { get; set; }
 
         public bool ClearCounterRequested { get; set; }
-
-        public override void Verify()
-        {
-            base.Verify();
-            if (ConfData == null || ConfData.Length < 512)
-                throw new ArgumentException("ConfData must hold 512 bytes.");
-            if (WriteToRTCRequested && WriteToRtcData == null)
-                throw new ArgumentException("WriteToRtcData must be set when WriteToRTCRequested.");
-        }
     }
 
     public class RSLoggerWriteConfResponseData : OpResponseData
@@ -239,13 +224,6 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
         public bool WriteToRTCRequested { get; set; }
 
         public RSLoggerWriteRTCRequestData WriteToRtcData { get; set; }
-
-        public override void Verify()
-        {
-            base.Verify();
-            if (WriteToRTCRequested && WriteToRtcData == null)
-                throw new ArgumentException("WriteToRtcData must be set when WriteToRTCRequested.");
-        }
     }
 
     public class RSLoggerClearCounterMinMaxAlarmIndicationRequestData : RSLoggerRequestData

@@ -310,13 +310,6 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         public byte NConf { get; set; }
 
         public ULoggerReadConfRequestData readConfRequestData;
-
-        public override void Verify()
-        {
-            if (readConfRequestData == null)
-                throw new ArgumentException("readConfRequestData must be set: it is read when the device NConf differs.");
-            readConfRequestData.Verify();
-        }
     }
 
     public class ULoggerKeepEditConfFromPcModeResponseData : OpResponseData, IOpChainAncestorResponseData
@@ -362,14 +355,6 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         public byte[] ConfData { get; set; }
 
         public bool DeleteMeasuredDataRequested { get; set; }
-
-        public override void Verify()
-        {
-            if (ConfData == null || ConfData.Length < 66048)
-                throw new ArgumentException("ConfData must hold 66048 bytes.");
-            if (WriteToRTCRequested && WriteToRtcData == null)
-                throw new ArgumentException("WriteToRtcData must be set when WriteToRTCRequested.");
-        }
     }
 
     public class ULoggerWriteConfResponseData : OpResponseData
@@ -393,12 +378,6 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         /// Channels (up to 8) to clear.
         /// </summary>
         public BitArray ChannelsMask { get; set; }
-
-        public override void Verify()
-        {
-            if (ChannelsMask == null || ChannelsMask.Count > 8)
-                throw new ArgumentException("ChannelsMask must hold at most 8 channels.");
-        }
     }
 
     public class ULoggerControlDeviceRequestData : ULoggerRequestData

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 
@@ -10,12 +9,6 @@ namespace Melvitia.CommService.Common.OperationThreads.UnknownDevice
         /// Device types to try, in this order (types AutodetectPing does not support are skipped).
         /// </summary>
         public List<DevType> OrderAndLimitList { get; set; }
-
-        public override void Verify()
-        {
-            if (OrderAndLimitList == null)
-                throw new ArgumentException("OrderAndLimitList must be set.");
-        }
     }
 
     public class AutodetectPingResponseData : OpResponseData
