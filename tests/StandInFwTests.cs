@@ -116,13 +116,16 @@ namespace Melvitia.Tests
             return standIn;
         }
 
-        [Fact]
-        public void MspBootloaderUpgradeProgramsTheFirmwareAndPassesItsCrcCheck()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MspBootloaderUpgradeProgramsTheFirmwareAndPassesItsCrcCheck(bool deviceHoldsOtherFirmware)
         {
             byte[] vectors = Enumerable.Range(0x20, 32).Select(i => (byte)i).ToArray();
             using (StandIn standIn = StartMspWithOldFirmware(vectors))
             {
-                MspBootloaderUpgradeFWRequestData request = MspRequest(vectors);
+                // a device that holds other firmware refuses the password and mass erases: the op retries with erased vectors
+                MspBootloaderUpgradeFWRequestData request = MspRequest(deviceHoldsOtherFirmware ? Enumerable.Repeat((byte)0xFF, 32).ToArray() : vectors);
                 JobRunner.RunOk<OpResponseData>(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, request, 60000);
                 var device = (MspBootloaderDevice)standIn.Device;
                 int[] programmed = Enumerable.Range(0, 0x48000).Where(a => request.FwMask[a] || request.BslFwMask[a]).ToArray();
@@ -137,7 +140,7 @@ namespace Melvitia.Tests
         {
             using (StandIn standIn = StartMspWithOldFirmware(Enumerable.Range(0x20, 32).Select(i => (byte)i).ToArray()))
             {
-                Assert.Equal(DevCommErrorEnum.UnexpectedResponse, JobRunner.RunError(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, MspRequest(new byte[32]), 60000));
+                Assert.Equal(DevCommErrorEnum.DeviceReportsIncorectCrc, JobRunner.RunError(MspBootloader(standIn), OpType.OpMspBootloaderUpgradeFw, MspRequest(new byte[32]), 60000));
                 Assert.Equal(0, ((MspBootloaderDevice)standIn.Device).Resets);
             }
         }
