@@ -41,16 +41,16 @@ namespace Melvitia.Tests
         }
 
         /// <summary>A U-Logger image with its factory part (serial number, kind 6, channels temperature and binary 1) and one encoded configuration.</summary>
-        private static byte[] ULoggerImage()
+        private static byte[] ULoggerImage(int start = 0)
         {
-            byte[] image = new byte[0xE00];
-            Bcd(23456789).CopyTo(image, 48);
-            image[112] = 6;
-            image[116] = (byte)ConfTypes.ULogger.ChannelTypeEnum.Temperature;
-            image[117] = (byte)ConfTypes.ULogger.ChannelTypeEnum.Binary1;
-            ushort crc = Crc16.CalcCRC16(image, 0, 126);
-            image[126] = (byte)(crc >> 8);
-            image[127] = (byte)crc;
+            byte[] image = new byte[start + 0xE00];
+            Bcd(23456789).CopyTo(image, start + 48);
+            image[start + 112] = 6;
+            image[start + 116] = (byte)ConfTypes.ULogger.ChannelTypeEnum.Temperature;
+            image[start + 117] = (byte)ConfTypes.ULogger.ChannelTypeEnum.Binary1;
+            ushort crc = Crc16.CalcCRC16(image, start, 126);
+            image[start + 126] = (byte)(crc >> 8);
+            image[start + 127] = (byte)crc;
 
             ConfigurationULogger conf = new ConfigurationULogger { Firmware = UL_FW, DeviceDescription = "Fridge 2", RecordInterval = 9 };
             ChannelULogger t = new ChannelULogger(conf) { Number = 1, Type = ConfTypes.ULogger.ChannelTypeEnum.Temperature, Measuring = true, Recording = true, Description = "Air", PhysicalUnit = "C" };
@@ -59,8 +59,17 @@ namespace Melvitia.Tests
             conf.Channels.Add(t);
             conf.Channels.Add(new ChannelULogger(conf) { Number = 2, Type = ConfTypes.ULogger.ChannelTypeEnum.Binary1, Measuring = true, BinarDescriptionOn = "open" });
             ConfigurationBuilderError err;
-            Assert.True(new ConfigurationBuilderULogger(null).Encode(conf, ref image, 0, out err), err.ToString());
+            Assert.True(new ConfigurationBuilderULogger(null).Encode(conf, ref image, start, out err), err.ToString());
             return image;
+        }
+
+        [Fact]
+        public void ULoggerEncodeAtOffsetDecodesAtSameOffset()
+        {
+            ConfigurationULogger decoded = new ConfigurationULogger();
+            ConfigurationBuilderError err;
+            Assert.True(new ConfigurationBuilderULogger(null).Decode(ULoggerImage(0x80), 0x80, decoded, UL_FW, out err), err.ToString());
+            Assert.Equal("Fridge 2", decoded.DeviceDescription);
         }
 
         [Fact]
@@ -242,22 +251,24 @@ namespace Melvitia.Tests
             Assert.Contains(ConfigurationBuilderCommeterErrorEnum.InvalidEntriesType, builder.ErrorSummary.Errors);
         }
 
-        [Fact]
-        public void SgxSensorEncodeDecode()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(256)]
+        public void SgxSensorEncodeDecode(int start)
         {
             ConfigurationSgxSensor conf = new ConfigurationSgxSensor { Kind = SgxSensorChannelHelper.KIND_BASE + 3, MsgSendingInterval = 10, PressureCorrection = -12, RecordMode = ConfTypes.SgxSensor.RecordModeEnum.rmContinuous };
             ChannelSgxSensor ch = new ChannelSgxSensor { Number = 1, Type = SgxSensorChannelTypeEnum.chanTemperature, Recording = true, DataFormat = 10 };
             ch.Alarms[0].Enabled = true;
             ch.Alarms[0].Limit = 25.5f;
             conf.Channels.Add(ch);
-            byte[] image = new byte[512];
-            image[4] = 3;
+            byte[] image = new byte[start + 512];
+            image[start + 4] = 3;
 
             ConfigurationBuilderSgxSensor builder = new ConfigurationBuilderSgxSensor(null);
             ConfigurationBuilderError err;
-            Assert.True(builder.Encode(conf, ref image, 0, out err), err.ToString());
+            Assert.True(builder.Encode(conf, ref image, start, out err), err.ToString());
             ConfigurationSgxSensor decoded = new ConfigurationSgxSensor();
-            Assert.True(builder.Decode(image, 0, decoded, new FirmwareMelvitiaType(1, 4, 0, 0), out err), err.ToString());
+            Assert.True(builder.Decode(image, start, decoded, new FirmwareMelvitiaType(1, 4, 0, 0), out err), err.ToString());
 
             Assert.Equal(SgxSensorChannelHelper.KIND_BASE + 3, decoded.Kind);
             Assert.Equal(10, decoded.MsgSendingInterval);

@@ -2581,14 +2581,14 @@ namespace Melvitia.Configuration.Builder.ULogger
                 EncodeCO2Monitor();
             }
 
-            SetConfCRC16(data, IDX_FLASH_AREA_ADMIN);
-            SetConfCRC16(data, IDX_FLASH_AREA_GLOBAL);
-            SetConfCRC16(data, IDX_FLASH_AREA_CHANNELS);
-            SetConfCRC16(data, IDX_FLASH_AREA_CHANNELS + 0x100);
-            SetConfCRC16(data, IDX_FLASH_AREA_CHANNELS + 0x200);
-            SetConfCRC16(data, IDX_FLASH_AREA_CHANNELS + 0x300);
-            SetConfCRC16(data, IDX_FLASH_AREA_GLOBAL_ADDITIONS);
-            SetConfCRC16(data, IDX_FLASH_AREA_MODEM);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_ADMIN);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_GLOBAL);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_CHANNELS);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_CHANNELS + 0x100);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_CHANNELS + 0x200);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_CHANNELS + 0x300);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_GLOBAL_ADDITIONS);
+            SetConfCRC16(data, confStartIndex + IDX_FLASH_AREA_MODEM);
 
             return !aError.IsError;
         }

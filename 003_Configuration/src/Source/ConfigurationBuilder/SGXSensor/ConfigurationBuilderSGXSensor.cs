@@ -119,32 +119,32 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                     if (item.Type != SgxSensorChannelTypeEnum.chanPulseCountModifier && item.Type != SgxSensorChannelTypeEnum.chanImpulseCountModifier
                         && item.Type != SgxSensorChannelTypeEnum.chanGeneralCountModifier)
                     {
-                        Numerics.SetBit(ref data[IDX_CHANNEL_RECORDING], ch, item.Recording);
+                        Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_RECORDING], ch, item.Recording);
                     }
                     
-                    data[IDX_CHANNEL_CABLE_RESIST + ch] = (byte)Convert.ToSByte(Math.Truncate(item.CableResistance * 10));
-                    data[IDX_CHANNEL_BINAR_MODE_LO + ch * 2] = item.BinarStateLo;
-                    data[IDX_CHANNEL_BINAR_MODE_HI + ch * 2] = item.BinarStateHi;
+                    data[startIdx + IDX_CHANNEL_CABLE_RESIST + ch] = (byte)Convert.ToSByte(Math.Truncate(item.CableResistance * 10));
+                    data[startIdx + IDX_CHANNEL_BINAR_MODE_LO + ch * 2] = item.BinarStateLo;
+                    data[startIdx + IDX_CHANNEL_BINAR_MODE_HI + ch * 2] = item.BinarStateHi;
 
                     hexmode = item.BinaryInputType == BinaryInputTypeEnum.First;
 
-                    Numerics.SetBit(ref data[IDX_CHANNEL_BINAR_MODE_HI + ch * 2], BIT_CHAN_BINAR_INPUT_TYPE, hexmode);
-                    Numerics.SetBit(ref data[IDX_CHANNEL_BINAR_MODE_HI + ch * 2], BIT_CHAN_BINAR_SUPPRESS, item.SuppressInputChangesSending);
+                    Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_BINAR_MODE_HI + ch * 2], BIT_CHAN_BINAR_INPUT_TYPE, hexmode);
+                    Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_BINAR_MODE_HI + ch * 2], BIT_CHAN_BINAR_SUPPRESS, item.SuppressInputChangesSending);
                    
 
                     switch (item.CableCorrectionMode)
                     {
-                        case CableCorrectionModeEnum.ccmProbe: data[IDX_CHANNEL_CABLE_MODE + ch * 4] = (byte)item.CableCorrectionProbeID;
+                        case CableCorrectionModeEnum.ccmProbe: data[startIdx + IDX_CHANNEL_CABLE_MODE + ch * 4] = (byte)item.CableCorrectionProbeID;
                             break;
-                        case CableCorrectionModeEnum.ccmNone: data[IDX_CHANNEL_CABLE_MODE + ch * 4] = 240;
+                        case CableCorrectionModeEnum.ccmNone: data[startIdx + IDX_CHANNEL_CABLE_MODE + ch * 4] = 240;
                             break;
-                        case CableCorrectionModeEnum.ccmVariable: data[IDX_CHANNEL_CABLE_MODE + ch * 4] = 241;
+                        case CableCorrectionModeEnum.ccmVariable: data[startIdx + IDX_CHANNEL_CABLE_MODE + ch * 4] = 241;
                             break;
 
                     }
 
-                    data[IDX_CHANNEL_CABLE_RESIST + ch] = Convert.ToByte(item.CableResistance * item.DataFormat);
-                    data[IDX_CHANNEL_CABLE_LEN + ch * 4] = item.CableLength;
+                    data[startIdx + IDX_CHANNEL_CABLE_RESIST + ch] = Convert.ToByte(item.CableResistance * item.DataFormat);
+                    data[startIdx + IDX_CHANNEL_CABLE_LEN + ch * 4] = item.CableLength;
 
                     Byte cableCross = 0;
                     try
@@ -156,13 +156,13 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                         errSum.AddError(ConfigurationBuilderSgxErrorEnum.channelCableCorrectionConvertError);
                     }
 
-                    data[IDX_CHANNEL_CABLE_CROSS + ch * 4] = cableCross;
+                    data[startIdx + IDX_CHANNEL_CABLE_CROSS + ch * 4] = cableCross;
 
                     EncodeAlarms(ch, item);
 
                     //serice adjustment
-                    offsetPointsChannelAdjustment = IDX_CHAN_SERICE_ADJUSTMENT + (ch * LEN_CHAN_SERVICE_ADJUSTMENT_POINTS_SETTING);
-                    offsetSettingsBytesChannelAdjustment = IDX_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANT + (ch * LEN_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANTS);
+                    offsetPointsChannelAdjustment = startIdx + IDX_CHAN_SERICE_ADJUSTMENT + (ch * LEN_CHAN_SERVICE_ADJUSTMENT_POINTS_SETTING);
+                    offsetSettingsBytesChannelAdjustment = startIdx + IDX_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANT + (ch * LEN_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANTS);
                   
                     Array.Copy(BitConverter.GetBytes( item.ServiceAdjustment.PointAValue), 0, data, offsetPointsChannelAdjustment + IDX_CHAN_SERVICE_ADJUSTMENT_POINT_A_VALUE, 4);
                     Array.Copy(BitConverter.GetBytes( item.ServiceAdjustment.PointBValue), 0, data, offsetPointsChannelAdjustment + IDX_CHAN_SERVICE_ADJUSTMENT_POINT_B_VALUE, 4);
@@ -191,11 +191,11 @@ namespace Melvitia.Configuration.Builder.SgxSensor
 
             for (int i = 0; i < 2; i++)
             {
-                Numerics.SetBit(ref data[IDX_CHANNEL_ALARM_ENABLED], aChIdx + i * 4, aChan.Alarms[i].Enabled);
-                Numerics.SetBit(ref data[IDX_CHANNEL_ALARM_DIRECTION], aChIdx + i * 4, aChan.Alarms[i].Direction.Equals(AlarmDirectionEnum.Up));
-                data[IDX_CHANNEL_ALARM_HYSTERESIS + aChIdx + i * 4] = aChan.Alarms[i].Hysteresis;
-                data[IDX_CHANNEL_ALARM_DELAY + aChIdx + i * 4] = aChan.Alarms[i].Delay;
-                Array.Copy(BitConverter.GetBytes(Convert.ToInt16(Math.Round(aChan.Alarms[i].Limit * aChan.DataFormat, 1))), 0, data, IDX_CHANNEL_ALARM_LIMIT + aChIdx * 2 + i * 8, alarmLimit.Length);
+                Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_ALARM_ENABLED], aChIdx + i * 4, aChan.Alarms[i].Enabled);
+                Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_ALARM_DIRECTION], aChIdx + i * 4, aChan.Alarms[i].Direction.Equals(AlarmDirectionEnum.Up));
+                data[startIdx + IDX_CHANNEL_ALARM_HYSTERESIS + aChIdx + i * 4] = aChan.Alarms[i].Hysteresis;
+                data[startIdx + IDX_CHANNEL_ALARM_DELAY + aChIdx + i * 4] = aChan.Alarms[i].Delay;
+                Array.Copy(BitConverter.GetBytes(Convert.ToInt16(Math.Round(aChan.Alarms[i].Limit * aChan.DataFormat, 1))), 0, data, startIdx + IDX_CHANNEL_ALARM_LIMIT + aChIdx * 2 + i * 8, alarmLimit.Length);
 
             }
         }
@@ -252,8 +252,8 @@ namespace Melvitia.Configuration.Builder.SgxSensor
             {
                 alarm = new AlarmSgxSensor(conf, aChan.Type)
                 {
-                    Enabled = Numerics.GetBit(data[IDX_CHANNEL_ALARM_ENABLED], aChanIdx + i * 4),
-                    Direction = Numerics.GetBit(data[IDX_CHANNEL_ALARM_DIRECTION], aChanIdx + i * 4) ? AlarmDirectionEnum.Up : AlarmDirectionEnum.Down
+                    Enabled = Numerics.GetBit(data[startIdx + IDX_CHANNEL_ALARM_ENABLED], aChanIdx + i * 4),
+                    Direction = Numerics.GetBit(data[startIdx + IDX_CHANNEL_ALARM_DIRECTION], aChanIdx + i * 4) ? AlarmDirectionEnum.Up : AlarmDirectionEnum.Down
                 };
 
                 if (aChan.IsBinar)
@@ -337,8 +337,8 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                         DecodeChannelAlarms(i, channel);
 
                         //service Adjustment
-                        offsetPointsChannelAdjustment = IDX_CHAN_SERICE_ADJUSTMENT + (i * LEN_CHAN_SERVICE_ADJUSTMENT_POINTS_SETTING);
-                        offsetSettingsBytesChannelAdjustment = IDX_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANT + (i * LEN_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANTS);
+                        offsetPointsChannelAdjustment = startIdx + IDX_CHAN_SERICE_ADJUSTMENT + (i * LEN_CHAN_SERVICE_ADJUSTMENT_POINTS_SETTING);
+                        offsetSettingsBytesChannelAdjustment = startIdx + IDX_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANT + (i * LEN_CHAN_SERVICE_ADJUSTMENT_CALIBRATION_CONSTANTS);
 
                         channel.ServiceAdjustment.PointAValue = BitConverter.ToSingle(data, (int) offsetPointsChannelAdjustment + IDX_CHAN_SERVICE_ADJUSTMENT_POINT_A_VALUE);
                         channel.ServiceAdjustment.PointBValue = BitConverter.ToSingle(data, (int) offsetPointsChannelAdjustment + IDX_CHAN_SERVICE_ADJUSTMENT_POINT_B_VALUE);
