@@ -255,6 +255,8 @@ namespace Melvitia.CommService
         return dt.ToString("o", CultureInfo.InvariantCulture);
       if (value is BitArray bits)
         return string.Concat(bits.Cast<bool>().Select(b => b ? '1' : '0'));
+      if (value is IDictionary dictionary)
+        return "[" + string.Join(", ", dictionary.Keys.Cast<object>().Select(key => FormatValue(key) + ": " + FormatValue(dictionary[key]))) + "]";
       if (value is IEnumerable items && !(value is string))
         return "[" + string.Join(", ", items.Cast<object>().Select(FormatValue)) + "]";
       return Convert.ToString(value, CultureInfo.InvariantCulture);

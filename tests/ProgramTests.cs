@@ -65,6 +65,45 @@ namespace Melvitia.Tests
         }
 
         [Fact]
+        public void ULoggerLoginAgainstAStandInStartedToRequireIt()
+        {
+            var startInfo = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "DeviceStandIn.dll") + " DeviceULogger 0 secure")
+            {
+                RedirectStandardOutput = true,
+            };
+            using (Process standIn = Process.Start(startInfo))
+            {
+                try
+                {
+                    string started = standIn.StandardOutput.ReadLine();
+                    int port = int.Parse(started.Substring(started.IndexOf("127.0.0.1:") + 10).Split(' ')[0]);
+                    string output = RunProgram(
+                        "add DeviceULogger OpULoggerLogin ftdi:FT1 sn=12345678 ULoggerLoginRequestData SecureCommCredentials.Username=admin SecureCommCredentials.Password=secret\nwait 1\ncancel 1\n" +
+                        "add DeviceULogger OpReadCurrentDevStates ftdi:FT1 sn=12345678 ULoggerRequestData SecureCommCredentials.Username=operator SecureCommCredentials.Password=op-pass\nwait 2\n",
+                        port, out int _);
+                    Assert.Contains("LogUser = 1", output);
+                    Assert.Contains("PingResponseData.SecureCommRequested = True", output);
+                    Assert.DoesNotContain("error", output);
+                }
+                finally
+                {
+                    standIn.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void DictionaryOfTheResponsePrintsItsKeysAndValues()
+        {
+            using (var standIn = JobRunner.StartStandIn(DevType.DeviceRS485Logger))
+            {
+                string output = RunProgram("add DeviceRS485Logger OpReadCurrentMeasuredData tcp:127.0.0.1:" + standIn.Port +
+                    " sn=12345678 RSLoggerReadCurrentMeasuredDataRequestData MinMaxRequestedForChannels=Channel2,Channel5\nwait 1\n", standIn.Port, out int _);
+                Assert.Matches("MaxMinRawData = \\[Channel2: [0-9A-F]{16}, Channel5: [0-9A-F]{16}\\]", output);
+            }
+        }
+
+        [Fact]
         public void EndOfInputStopsTheProgram()
         {
             RunProgram("ops\n", 0, out int exitCode);

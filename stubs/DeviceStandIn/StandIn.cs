@@ -2,6 +2,7 @@
 // It listens on 127.0.0.1 on TCP and UDP at one port and answers the frames of one device family from an in-memory image.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -164,19 +165,24 @@ namespace DeviceStandIn
   public static class Program
   {
     /// <summary>
-    /// DeviceStandIn &lt;DevType&gt; &lt;port&gt; [sn=&lt;serial&gt;]
+    /// DeviceStandIn &lt;DevType&gt; &lt;port&gt; [sn=&lt;serial&gt;] [secure]
+    /// secure: a ULogger that asks for a login (its users are ULoggerDevice.Users).
     /// </summary>
     public static int Main(string[] args)
     {
       if (args.Length < 2)
       {
-        Console.Error.WriteLine("usage: DeviceStandIn <DevType> <port> [sn=<serial>]");
+        Console.Error.WriteLine("usage: DeviceStandIn <DevType> <port> [sn=<serial>] [secure]");
         return 2;
       }
-      int serialNumber = args.Length > 2 && args[2].StartsWith("sn=") ? int.Parse(args[2].Substring(3)) : 12345678;
+      string sn = args.Skip(2).FirstOrDefault(a => a.StartsWith("sn="));
+      int serialNumber = sn != null ? int.Parse(sn.Substring(3)) : 12345678;
       using (var standIn = new StandIn((DevType)Enum.Parse(typeof(DevType), args[0]), int.Parse(args[1]), serialNumber))
       {
-        Console.WriteLine("DeviceStandIn " + args[0] + " sn=" + serialNumber + " on 127.0.0.1:" + standIn.Port + " (TCP and UDP); Ctrl+C stops it");
+        bool secure = args.Skip(2).Contains("secure");
+        if (secure)
+          ((ULoggerDevice)standIn.Device).SecureComm = true;
+        Console.WriteLine("DeviceStandIn " + args[0] + " sn=" + serialNumber + (secure ? " secure" : "") + " on 127.0.0.1:" + standIn.Port + " (TCP and UDP); Ctrl+C stops it");
         Thread.Sleep(Timeout.Infinite);
       }
       return 0;
