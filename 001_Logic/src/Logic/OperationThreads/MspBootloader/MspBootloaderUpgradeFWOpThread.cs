@@ -58,6 +58,11 @@ namespace Melvitia.CommService.Logic.OperationThreads.MspBootloader
                     return;
                 }
             }
+            if (!cmd.SuccDone)
+            {
+                this.SetOpFailed(cmd.CommException);
+                return;
+            }
             this.SetOpProgressRatio(0.05);
 
             if (UpgradeFW(RequestData.BslFw, RequestData.BslFwMask, new ProgressBounds(0.05, 0.20))) return;
