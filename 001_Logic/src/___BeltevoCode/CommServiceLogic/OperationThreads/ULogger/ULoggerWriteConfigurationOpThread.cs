@@ -67,7 +67,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
           if (StartComm()) return;
           if (LastStartCommResponseData.NConf != ((ULoggerKeepEditConfFromPcModeResponseData)RequestData.AncestorResponseData).NConf)
             throw DevCommException.Create(DevCommErrorEnum.CriticalOtherConfigInProgress);
-          StartSetupActKeeping(SetupActEnum.SetupActOnNormalPhaseSequenceWithEnable);
+          if (StartSetupActKeeping(SetupActEnum.SetupActOnNormalPhaseSequenceWithEnable)) return;
           //	4.2. downloading the measured data from device memory
           try
           {
@@ -91,7 +91,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
             CancelSetupActKeeping();
           }
           if (StartComm()) return;
-          StartSetupActKeeping(SetupActEnum.SetupActOnReversedPhaseSequence);
+          if (StartSetupActKeeping(SetupActEnum.SetupActOnReversedPhaseSequence)) return;
 
           readDataMemorySucceeded = false;
 
