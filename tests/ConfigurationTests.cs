@@ -163,6 +163,28 @@ namespace Melvitia.Tests
         }
 
         [Fact]
+        public void MultiloggerDecodeKeepsTwelveHourIntervalsAndChecksEachChannelBlock()
+        {
+            FirmwareMelvitiaType fw = new FirmwareMelvitiaType(5, 3, 0, 0);
+            ConfigurationMultiLogger conf = MultiloggerModel();
+            conf.XPort.Email.ChannelAlarmRepetitionInterval = 43200;
+            conf.XPort.Email.KeepAliveRepetitionInterval = 43200;
+            byte[] image = new byte[0xE00];
+            ConfigurationBuilderMultilogger builder = new ConfigurationBuilderMultilogger(null);
+            ConfigurationBuilderError err;
+            Assert.True(builder.Encode(conf, image, 0, EepromSectionsEnum.eepromSectionV_Channels_Set, out err), err.ToString());
+
+            ConfigurationMultiLogger decoded = new ConfigurationMultiLogger();
+            Assert.True(builder.Decode(image, 0, decoded, EepromSectionsEnum.eepromSectionV_Ethernet_Config, fw, out err), err.ToString());
+            Assert.Equal(43200, decoded.XPort.Email.ChannelAlarmRepetitionInterval);
+            Assert.Equal(43200, decoded.XPort.Email.KeepAliveRepetitionInterval);
+
+            image[0x200 + 256 + 16] ^= 1;
+            Assert.False(builder.Decode(image, 0, new ConfigurationMultiLogger(), EepromSectionsEnum.eepromSectionV_ChannelSet_1to4, fw, out err));
+            Assert.Equal("channel5_8CRCError", err.ToString());
+        }
+
+        [Fact]
         public void MultiloggerEncodeAtOffsetDecodesAtSameOffset()
         {
             byte[] file = new byte[0x40 + 0x200];

@@ -1024,7 +1024,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
             while (i < 960)
             {
                 i += 64;
-                if (i == 0)
+                if (i % 256 == 0)
                 {
                     byte[] crc = new byte[2];
                     Array.Copy(aInput, aIndex + i + 254, crc, 0, 2);
@@ -1605,7 +1605,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
                     };
 
                     // Interval opakovani poplasku
-                    aOutput.XPort.Email.ChannelAlarmRepetitionInterval = (int)BitConverter.ToInt16(aInput, aIndex + 674);
+                    aOutput.XPort.Email.ChannelAlarmRepetitionInterval = (int)BitConverter.ToUInt16(aInput, aIndex + 674);
                     if (!keepAliveVariants611.Contains(aOutput.XPort.Email.ChannelAlarmRepetitionInterval))
                     {
                         aOutput.XPort.Email.ChannelAlarmRepetitionInterval = 0; // nastavit na vypnuto/Nikdy
@@ -1615,7 +1615,7 @@ namespace Melvitia.Configuration.Builder.Multilogger
 
 
                     // Interval opakovani poplasku "Oziver"
-                    aOutput.XPort.Email.KeepAliveRepetitionInterval = (int)BitConverter.ToInt16(aInput, aIndex + 676);
+                    aOutput.XPort.Email.KeepAliveRepetitionInterval = (int)BitConverter.ToUInt16(aInput, aIndex + 676);
                     if (!keepAliveVariants.Contains(aOutput.XPort.Email.KeepAliveRepetitionInterval))
                     {
                         aOutput.XPort.Email.KeepAliveRepetitionInterval = 0; // nastavit na vypnuto/Nikdy
