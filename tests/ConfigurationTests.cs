@@ -58,6 +58,8 @@ namespace Melvitia.Tests
             t.Alarms[0].Limit = 8;
             conf.Channels.Add(t);
             conf.Channels.Add(new ChannelULogger(conf) { Number = 2, Type = ConfTypes.ULogger.ChannelTypeEnum.Binary1, Measuring = true, BinarDescriptionOn = "open" });
+            conf.Modem.Gprs.SettingsOfBatteryMode.DayLimitEnabled = true;
+            conf.Modem.Gprs.SettingsOfBatteryMode.DayLimit = 250;
             ConfigurationBuilderError err;
             Assert.True(new ConfigurationBuilderULogger(null).Encode(conf, ref image, start, out err), err.ToString());
             return image;
@@ -87,6 +89,9 @@ namespace Melvitia.Tests
             Assert.Equal(9, decoded.RecordInterval);
             Assert.Equal(8f, decoded.Channels[0].Alarms[0].Limit);
             Assert.Equal("open", decoded.Channels[1].BinarDescriptionOn);
+            Assert.True(decoded.Modem.Gprs.SettingsOfBatteryMode.DayLimitEnabled);
+            Assert.Equal(250, decoded.Modem.Gprs.SettingsOfBatteryMode.DayLimit);
+            Assert.False(decoded.Modem.Gprs.SettingsOfPowerMode.DayLimitEnabled);
             Assert.True(decoded.LowVoltage);
             Assert.Equal(deviceTime, decoded.DeviceTime);
 

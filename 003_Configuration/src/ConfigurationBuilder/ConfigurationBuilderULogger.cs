@@ -1525,10 +1525,12 @@ namespace Melvitia.Configuration.Builder.ULogger
                 }
 
                 // vychozi hodnoty
-                conf.Modem.Gprs.SettingsOfPowerMode.DayLimit = 1000;
-                conf.Modem.Gprs.SettingsOfPowerMode.DayLimitEnabled = false;
-                conf.Modem.Gprs.SettingsOfBatteryMode.DayLimit = 1000;
-                conf.Modem.Gprs.SettingsOfBatteryMode.DayLimitEnabled = false;
+                ushort tDayLimit = BitConverter.ToUInt16(data, aIndex + IDX_MODEM_JSON_DAY_LIMIT_IN_POWER);
+                conf.Modem.Gprs.SettingsOfPowerMode.DayLimit = (tDayLimit != 0) ? tDayLimit : (ushort)1000;
+                conf.Modem.Gprs.SettingsOfPowerMode.DayLimitEnabled = (tDayLimit != 0);
+                tDayLimit = BitConverter.ToUInt16(data, aIndex + IDX_MODEM_JSON_DAY_LIMIT_IN_BATT);
+                conf.Modem.Gprs.SettingsOfBatteryMode.DayLimit = (tDayLimit != 0) ? tDayLimit : (ushort)1000;
+                conf.Modem.Gprs.SettingsOfBatteryMode.DayLimitEnabled = (tDayLimit != 0);
 
                 conf.Modem.Gprs.SettingsOfPowerMode.IsBufferUsed = false;
                 conf.Modem.Gprs.SettingsOfPowerMode.BufferSize = 1;
