@@ -51,7 +51,14 @@ namespace Melvitia.Configuration.Builder.RSLogger
                 day = Melvitia.Utils.ConvertUtils.Numerics.BcdToInt((byte)(aConfTimeProps.AutoStartDay & 0x3F));
                 hour = Melvitia.Utils.ConvertUtils.Numerics.BcdToInt((byte)(aConfTimeProps.AutoStartHour & 0x3F));
                 minute = Melvitia.Utils.ConvertUtils.Numerics.BcdToInt((byte)(aConfTimeProps.AutoStartMinute & 0x7F));
-                DateTime autoStart = new DateTime(now.Year, now.Month, day, hour, minute, 0);
+                DateTime month = new DateTime(now.Year, now.Month, 1);
+
+                while (day <= 31 && (day > DateTime.DaysInMonth(month.Year, month.Month) || new DateTime(month.Year, month.Month, day, hour, minute, 0) < now))
+                {
+                    month = month.AddMonths(1);
+                }
+
+                DateTime autoStart = new DateTime(month.Year, month.Month, day, hour, minute, 0);
 
                 if (autoStart < now)
                 {
