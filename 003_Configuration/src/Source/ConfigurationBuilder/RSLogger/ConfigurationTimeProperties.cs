@@ -12,7 +12,7 @@ namespace Melvitia.Configuration.Builder.RSLogger
         public RSLoggerConfigurationTimeProperties()
         {
             DateTime t = DateTime.Now;
-            AutoStartDay = Numerics.IntToBcd(t.Day + 1);
+            AutoStartDay = Numerics.IntToBcd(t.AddDays(1).Day);
             AutoStartHour = Numerics.IntToBcd(0);
             AutoStartMinute = Numerics.IntToBcd(0);
         }
