@@ -284,7 +284,7 @@ namespace Melvitia.Tests
         public void SgxSensorEncodeDecode(int start)
         {
             ConfigurationSgxSensor conf = new ConfigurationSgxSensor { Kind = SgxSensorChannelHelper.KIND_BASE + 3, MsgSendingInterval = 10, PressureCorrection = -12, RecordMode = ConfTypes.SgxSensor.RecordModeEnum.rmContinuous };
-            ChannelSgxSensor ch = new ChannelSgxSensor { Number = 1, Type = SgxSensorChannelTypeEnum.chanTemperature, Recording = true, DataFormat = 10 };
+            ChannelSgxSensor ch = new ChannelSgxSensor { Number = 1, Type = SgxSensorChannelTypeEnum.chanTemperature, Recording = true, DataFormat = 10, CableResistance = -0.5f };
             ch.Alarms[0].Enabled = true;
             ch.Alarms[0].Limit = 25.5f;
             conf.Channels.Add(ch);
@@ -305,6 +305,7 @@ namespace Melvitia.Tests
             Assert.True(decoded.Channels[0].Recording);
             Assert.True(decoded.Channels[0].Alarms[0].Enabled);
             Assert.Equal(25.5f, decoded.Channels[0].Alarms[0].Limit);
+            Assert.Equal(-0.5f, decoded.Channels[0].CableResistance);
         }
 
         [Fact]

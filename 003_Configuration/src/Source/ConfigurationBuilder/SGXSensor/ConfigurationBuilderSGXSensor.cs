@@ -121,8 +121,28 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                     {
                         Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_RECORDING], ch, item.Recording);
                     }
+                    else if (item.Type == SgxSensorChannelTypeEnum.chanPulseCountModifier)
+                    {
+                        Numerics.SetBit(ref data[startIdx + IDX_USR_REG], BIT_COUNTER_MODE, !item.Recording);
+                    }
+                    else if (item.Type == SgxSensorChannelTypeEnum.chanGeneralCountModifier)
+                    {
+                        Numerics.SetBit(ref data[startIdx + IDX_USR_REG], BIT_COUNTER_MODE, item.Recording);
+                    }
+                    else
+                    {
+                        Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_RECORDING], ch, item.Recording);
+                    }
                     
-                    data[startIdx + IDX_CHANNEL_CABLE_RESIST + ch] = (byte)Convert.ToSByte(Math.Truncate(item.CableResistance * 10));
+                    SByte cableResist = 0;
+                    try
+                    {
+                        cableResist = Convert.ToSByte(item.CableResistance * item.DataFormat);
+                    }
+                    catch
+                    {
+                        errSum.AddError(ConfigurationBuilderSgxErrorEnum.channelCableCorrectionConvertError);
+                    }
                     data[startIdx + IDX_CHANNEL_BINAR_MODE_LO + ch * 2] = item.BinarStateLo;
                     data[startIdx + IDX_CHANNEL_BINAR_MODE_HI + ch * 2] = item.BinarStateHi;
 
@@ -143,7 +163,7 @@ namespace Melvitia.Configuration.Builder.SgxSensor
 
                     }
 
-                    data[startIdx + IDX_CHANNEL_CABLE_RESIST + ch] = Convert.ToByte(item.CableResistance * item.DataFormat);
+                    data[startIdx + IDX_CHANNEL_CABLE_RESIST + ch] = (byte)cableResist;
                     data[startIdx + IDX_CHANNEL_CABLE_LEN + ch * 4] = item.CableLength;
 
                     Byte cableCross = 0;
