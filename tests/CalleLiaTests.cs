@@ -71,7 +71,7 @@ namespace Melvitia.Tests
             AutoCSVExportDays days = AutoCSVExportDaysConverter.FromList(new List<DayOfWeek> { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday });
             Assert.Equal(AutoCSVExportDays.Monday | AutoCSVExportDays.Tuesday | AutoCSVExportDays.Wednesday, days);
             Assert.Equal(3, AutoCSVExportDaysConverter.ToList(days, AutoCSVExportType.None).Count);
-            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Tuesday }, AutoCSVExportDaysConverter.ToList(days, AutoCSVExportType.Weekly));
+            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Wednesday }, AutoCSVExportDaysConverter.ToList(days, AutoCSVExportType.Weekly));
             Assert.True(new AutoCSVExportTimes(true, 0L, 0L).IsValid);
         }
 
