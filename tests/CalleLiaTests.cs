@@ -59,6 +59,8 @@ namespace Melvitia.Tests
             Assert.True(AutoReportDaysConverter.IsDayInDayReport(DayOfWeek.Sunday, days, AutoReportType.Weekly));
             Assert.False(AutoReportDaysConverter.IsDayInDayReport(DayOfWeek.Wednesday, days, AutoReportType.Weekly));
             Assert.Equal(DayOfWeek.Friday, AutoReportDaysConverter.GetLastDayOfWeekInReport(DayOfWeek.Monday, days));
+            days = AutoReportDaysConverter.FromList(new List<DayOfWeek> { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday });
+            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Wednesday }, AutoReportDaysConverter.ToList(days, AutoReportType.Weekly));
 
             var times = new AutoReportTimes(false, new TimeSpan(8, 0, 0), new TimeSpan(25, 0, 0));
             Assert.False(times.IsValid);

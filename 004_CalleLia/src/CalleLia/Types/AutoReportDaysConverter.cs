@@ -63,7 +63,7 @@ namespace CalleLia.Types.AutoReport
                     if (cnt == 1)
                         ret.Add(ret[0]);
                     else if (cnt > 2)
-                        ret.RemoveRange(2, cnt - 2);
+                        ret.RemoveRange(1, cnt - 2);
                 }
             }
             return ret;
