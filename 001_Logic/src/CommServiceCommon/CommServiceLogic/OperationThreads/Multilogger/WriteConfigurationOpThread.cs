@@ -84,7 +84,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.Multilogger
           if (LastStartCommResponseData.NConf != ((MultiloggerKeepEditConfFromPcModeResponseData)RequestData.AncestorResponseData).NConf)
             throw DevCommException.Create(DevCommErrorEnum.ConfigurationNumberIsNotExpected);
 
-          StartSetupActKeeping(SetupActEnum.ReadDataFromExternalMemoryBs14K7);
+          if (StartSetupActKeeping(SetupActEnum.ReadDataFromExternalMemoryBs14K7)) return;
           
           try
           {
@@ -102,7 +102,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.Multilogger
           if (StartComm())
             return;
 
-          StartSetupActKeeping(SetupActEnum.StopKeepingAndPrepareForPcEditConfFromPcBs14K12);
+          if (StartSetupActKeeping(SetupActEnum.StopKeepingAndPrepareForPcEditConfFromPcBs14K12)) return;
 
           cancelSetupActKeepingNeeded = false;
           if (StartComm(false))
