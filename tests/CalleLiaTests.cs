@@ -29,14 +29,14 @@ using Xunit;
 namespace Melvitia.Tests
 {
     /// <summary>
-    /// Jobs 1..9 of issue 4: the CalleLia (004) and Common.NetStandard (005) library calls.
+    /// The public calls of the CalleLia and Common.NetStandard libraries.
     /// </summary>
     public class CalleLiaTests
     {
         static readonly CultureInfo En = new CultureInfo("en");
 
         [Fact]
-        public void Job1_TableNames_AreBuiltPerIntervalAndIntEvalAndYear()
+        public void TableNames_AreBuiltPerIntervalAndIntEvalAndYear()
         {
             List<string> all = AzureTablesConsts.ALL_TABLE_NAMES;
             Assert.Equal(all.Count, all.Distinct().Count());
@@ -51,7 +51,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job2_AutoReportDays_RangeOverMidnightRoundTripsAndCoversTheWrappedDays()
+        public void AutoReportDays_RangeOverMidnightRoundTripsAndCoversTheWrappedDays()
         {
             AutoReportDays days = AutoReportDaysConverter.FromList(new List<DayOfWeek> { DayOfWeek.Friday, DayOfWeek.Monday });
             Assert.Equal(AutoReportDays.Friday | AutoReportDays.Monday | AutoReportDays.Overflow, days);
@@ -68,7 +68,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job2_AutoCSVExport_TypeNoneKeepsEveryDayOthersKeepFirstAndLast()
+        public void AutoCSVExport_TypeNoneKeepsEveryDayOthersKeepFirstAndLast()
         {
             AutoCSVExportDays days = AutoCSVExportDaysConverter.FromList(new List<DayOfWeek> { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday });
             Assert.Equal(AutoCSVExportDays.Monday | AutoCSVExportDays.Tuesday | AutoCSVExportDays.Wednesday, days);
@@ -78,7 +78,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job3_DeviceHelpers()
+        public void DeviceHelpers()
         {
             for (int id = 1; id <= 6; id++)
             {
@@ -101,7 +101,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job3_DeviceHelpers_RejectUnknownInput()
+        public void DeviceHelpers_RejectUnknownInput()
         {
             Assert.Throws<InvalidOperationException>(() => SqlDataHelper.SerieIdToEnum(9));
             Assert.Throws<ArgumentException>(() => LanguageHelper.LanguageToStr("xx"));
@@ -110,7 +110,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job4_DevSpecs_AndLocalizedRanges()
+        public void DevSpecs_AndLocalizedRanges()
         {
             Assert.Equal(3, SigfoxConsts.GetDevSpec(3).ChSpecs.Count);
             Assert.True(LoraSensorConsts.GetDevSpec(2).HasAnyTemperatureTExtPt1000Channel);
@@ -122,7 +122,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job5_ErrorViewModels_UseErrorCodeTexts()
+        public void ErrorViewModels_UseErrorCodeTexts()
         {
             Assert.Equal("Device subscription expired.", new ErrorDetailVM(ErrorCodeEnum.DEV_EXPIRED).UserMessage);
             var vm = new ResponseErrorVM(ErrorCodeEnum.INVALID_DATA, "Bad serial number.");
@@ -133,7 +133,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job6_DateTimeHelpers()
+        public void DateTimeHelpers()
         {
             var dt = new DateTime(2024, 3, 15, 10, 7, 30, DateTimeKind.Utc); // Friday
             Assert.Equal(new DateTime(2024, 3, 15, 10, 15, 0), DateTimeHelper.RoundUp(dt, TimeSpan.FromMinutes(15)));
@@ -158,7 +158,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job6_Rfc3339Parser_RejectsBadStrings()
+        public void Rfc3339Parser_RejectsBadStrings()
         {
             Assert.Throws<FormatException>(() => Rfc3339Parser.ParseToUtcDt("2019-07-30 20:04", out int _));
             FormatException zone = Assert.Throws<FormatException>(() => Rfc3339Parser.ParseToUtcDt("2019-07-30T20:04:10+0300", out int _));
@@ -166,7 +166,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job6_DeviceDateTimeTimer_TicksDeviceTime()
+        public void DeviceDateTimeTimer_TicksDeviceTime()
         {
             DateTime device = new DateTime(2030, 1, 1, 12, 0, 0);
             DateTime ticked = default;
@@ -195,7 +195,7 @@ namespace Melvitia.Tests
         };
 
         [Fact]
-        public void Job7_LoraSensorConf_DecodeOfEncodeGivesTheModelBack()
+        public void LoraSensorConf_DecodeOfEncodeGivesTheModelBack()
         {
             byte[] image = new byte[0x200];
             image[0] = 0x12; image[1] = 0x34; image[2] = 0x56; image[3] = 0x78;
@@ -217,7 +217,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job7_LoraSensorConf_RejectsBadInput()
+        public void LoraSensorConf_RejectsBadInput()
         {
             var encDec = new LoraSensorDeviceConfEncDec();
             Assert.Throws<ArgumentOutOfRangeException>(() => encDec.Decode(new byte[0x100], null));
@@ -259,7 +259,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job9_SmallUtilities()
+        public void SmallUtilities()
         {
             Assert.Equal(DayOfWeek.Wednesday, EnumHelper.ParseEnumOrThrow<DayOfWeek>(3));
             Assert.Equal("?", EnumHelper.GetEnumNameOrDefault<DayOfWeek>(9, "?"));
@@ -277,7 +277,7 @@ namespace Melvitia.Tests
         }
 
         [Fact]
-        public void Job9_SmallUtilities_RejectBadInput()
+        public void SmallUtilities_RejectBadInput()
         {
             Assert.Throws<InvalidOperationException>(() => EnumHelper.ParseEnumOrThrow<DayOfWeek>(9));
             Assert.Throws<ArgumentException>(() => Base64Helper.DecodeAsBytes(Convert.ToBase64String(new byte[] { 1, 2, 3 })));

@@ -1,5 +1,5 @@
-// Example for the CalleLia (004) and Common.NetStandard (005) libraries: calls the public entry points
-// of each job of issue 4 on data made here and prints what came back.
+// Example for the CalleLia and Common.NetStandard libraries: calls their public entry points on data made here
+// and prints what came back.
 // Run: dotnet run --project examples/CalleLia
 using System;
 using System.Collections.Generic;
