@@ -6,7 +6,7 @@ using Melvitia.ServiceUtils.EventHandlers;
 namespace Melvitia.Configuration.Example
 {
     /// <summary>
-    /// Example of the configuration builders (003): for each device kind it makes a configuration, encodes it into the device image,
+    /// Example of the configuration builders: for each device kind it makes a configuration, encodes it into the device image,
     /// decodes the image back and prints the round trip, then shows the builder's error for a damaged image.
     /// Run: dotnet run --project examples/Configuration
     /// </summary>
