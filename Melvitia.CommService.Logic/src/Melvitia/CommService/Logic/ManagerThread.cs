@@ -137,10 +137,10 @@ namespace Melvitia.CommService.Logic
                         Operations.Instance.GetTablesAndLock(out OpTableType opTable, out ClientTableType cliTable);
                         try
                             {
-                                IEnumerable<g<Operation, IntfManager>> itemsWithNoClient =
+                                IEnumerable<OpIntfPair<Operation, IntfManager>> itemsWithNoClient =
                                     opTable.Values
                                     .Where(op => !cliTable.Values.Where(client => client.OperationId == op.OperationId).Any())
-                                    .SelectMany(op => intfMgrs.Where(x => new IntfEqualityComparer().Equals(op.DeviceIdent.ConnIdent, x.ConnIdent)).DefaultIfEmpty(), (op, intf) => new g<Operation, IntfManager>(op, intf));
+                                    .SelectMany(op => intfMgrs.Where(x => new IntfEqualityComparer().Equals(op.DeviceIdent.ConnIdent, x.ConnIdent)).DefaultIfEmpty(), (op, intf) => new OpIntfPair<Operation, IntfManager>(op, intf));
 
                                 // Release and remove clients with no longer existing operation or operation with no longer existing manager
                                 List<uint> cliTableReleaseRemove = new List<uint>();

@@ -3,9 +3,9 @@ namespace Melvitia.CommService.Logic
   /// <summary>
   /// Pair of an operation and its interface manager (ManagerThread).
   /// </summary>
-  public class g<T1, T2>
+  public class OpIntfPair<T1, T2>
   {
-    public g(T1 op, T2 intf)
+    public OpIntfPair(T1 op, T2 intf)
     {
       Op = op;
       Intf = intf;
