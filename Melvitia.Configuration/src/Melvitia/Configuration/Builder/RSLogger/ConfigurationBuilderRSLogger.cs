@@ -60,11 +60,6 @@ namespace Melvitia.Configuration.Builder.RSLogger
 
                 DateTime autoStart = new DateTime(month.Year, month.Month, day, hour, minute, 0);
 
-                if (autoStart < now)
-                {
-                    autoStart = autoStart.AddMonths(1);
-                }
-
                 configuration.AutoStartTime = autoStart;
                 configuration.AutoStart = libConf.DevDLY_ON;
             }
