@@ -116,7 +116,7 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                 {
                     ch = item.Number - 1;
 
-                    if (item.Type != SgxSensorChannelTypeEnum.chanPulseCountModifier && item.Type != SgxSensorChannelTypeEnum.chanImpulseCountModifier
+                    if (item.Type != SgxSensorChannelTypeEnum.chanPulseCountModifier
                         && item.Type != SgxSensorChannelTypeEnum.chanGeneralCountModifier)
                     {
                         Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_RECORDING], ch, item.Recording);
@@ -128,10 +128,6 @@ namespace Melvitia.Configuration.Builder.SgxSensor
                     else if (item.Type == SgxSensorChannelTypeEnum.chanGeneralCountModifier)
                     {
                         Numerics.SetBit(ref data[startIdx + IDX_USR_REG], BIT_COUNTER_MODE, item.Recording);
-                    }
-                    else
-                    {
-                        Numerics.SetBit(ref data[startIdx + IDX_CHANNEL_RECORDING], ch, item.Recording);
                     }
                     
                     SByte cableResist = 0;

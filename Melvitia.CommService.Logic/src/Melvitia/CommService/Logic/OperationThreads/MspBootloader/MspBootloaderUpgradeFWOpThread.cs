@@ -52,11 +52,6 @@ namespace Melvitia.CommService.Logic.OperationThreads.MspBootloader
                     cmd = FirmwarePassword(randomizedResetVectors);
 
                 }
-                if (!cmd.SuccDone)
-                {
-                    this.SetOpFailed(cmd.CommException);
-                    return;
-                }
             }
             if (!cmd.SuccDone)
             {
